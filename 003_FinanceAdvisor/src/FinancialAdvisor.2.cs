@@ -13,20 +13,20 @@ namespace Finance.Advisor
     internal static class Text
     {
         /// <summary>
-        /// The "recent" flag picks the wording for a trimmed window of the latest records; count,
+        /// The lastSixMonthsApplied flag picks the wording for a trimmed window of the latest records; count,
         /// first and last describe that window, formatted with the current culture's short date.
         /// </summary>
-        public static string FormatPeriod(AdvisorLanguage lang, DateTime first, DateTime last, int count, bool recent)
+        public static string FormatPeriod(AdvisorLanguage lang, DateTime first, DateTime last, int count, bool lastSixMonthsApplied)
         {
             if (lang == AdvisorLanguage.Spanish)
             {
-                if (!recent)
+                if (!lastSixMonthsApplied)
                     return $"Este análisis considera todos tus {count} registros disponibles, desde {first:d} hasta {last:d}.";
                 return $"Este análisis se apoya en tus {count} registros más recientes, desde {first:d} hasta {last:d}. " +
                        "Los registros recientes suelen reflejar mejor tu situación actual.";
             }
 
-            if (!recent)
+            if (!lastSixMonthsApplied)
                 return $"This analysis considers all {count} available records, from {first:d} to {last:d}.";
             return $"This analysis is based on your {count} most recent records, from {first:d} to {last:d}. " +
                    "Recent records usually reflect your current situation more accurately.";

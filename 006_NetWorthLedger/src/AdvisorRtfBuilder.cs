@@ -52,7 +52,7 @@ namespace NetWorthLedger
                     case InsightSeverity.Warning:
                         rtf.Append("\\cf3\\b "); // orange bold
                         break;
-                    case InsightSeverity.Critical:
+                    case InsightSeverity.Alert:
                         rtf.Append("\\cf4\\b "); // red bold
                         break;
                 }

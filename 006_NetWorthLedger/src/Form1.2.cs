@@ -313,7 +313,7 @@ namespace NetWorthLedger
                     // _loading stops MarkNeedToSave from treating the rows added while filling the
                     // grid as user edits.
                     _loading = true;
-                    FillGridFromDataTable(dgv1, dt, hasHeaders: true);
+                    FillGridFromDataTable(dgv1, dt, clearColumns: true);
                     FormatDgv1a();
                     _loading = false;
 
@@ -972,7 +972,7 @@ namespace NetWorthLedger
                 DataTable dt = CsvImporter.Import(filep, true, ',');
 
                 _loading = true;
-                FillGridFromDataTable(dgv1, dt, hasHeaders: true);
+                FillGridFromDataTable(dgv1, dt, clearColumns: true);
             }
             else if (csext == ".NWL")
             {

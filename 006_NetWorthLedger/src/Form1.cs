@@ -13,7 +13,6 @@ using DataExportImport.Core;
 using Encry;
 using Finance.Advisor;
 using Finance.Core;
-using NetWorthLedger.NetWorthLedger;
 using System.Text.Json;
 using static DataExportImport.Core.CsvExporter;
 
@@ -327,8 +326,8 @@ namespace NetWorthLedger
                 return false;
             }
 
-            // ✅  No hay filas
-            if (dgv1.Rows.Count == 0)
+            // ✅  No hay filas (the last row is the grid's new-row placeholder)
+            if (dgv1.Rows.Count <= 1)
             {
                 csError = "There is not enough data available.";
                 return false;
@@ -824,6 +823,10 @@ namespace NetWorthLedger
                 throw new ArgumentNullException(nameof(table));
 
             dgv.SuspendLayout();
+            // Mono's grid sizes an AllCells column before the new-row placeholder gets its cell,
+            // so the placeholder is left out while columns and rows are added.
+            bool addRows = dgv.AllowUserToAddRows;
+            dgv.AllowUserToAddRows = false;
 
             try
             {
@@ -865,6 +868,7 @@ namespace NetWorthLedger
             }
             finally
             {
+                dgv.AllowUserToAddRows = addRows;
                 dgv.ResumeLayout();
             }
         }

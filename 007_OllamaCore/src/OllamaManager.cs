@@ -857,8 +857,9 @@ namespace Ollama.Core
             // The prompt is serialized by JsonSerializer, so quotes and newlines in it are escaped
             // correctly.
             var content = new StringContent(requestJson, Encoding.UTF8, "application/json");
+            // NWL_ONLINE_AI_URL points the call at another endpoint (the README's stand-in).
             var response = await client.PostAsync(
-                "https://api.openai.com/v1/chat/completions",
+                Environment.GetEnvironmentVariable("NWL_ONLINE_AI_URL") ?? "https://api.openai.com/v1/chat/completions",
                 content
             );
 
