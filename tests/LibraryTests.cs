@@ -122,8 +122,8 @@ namespace NetWorthLedger.Tests
         public void Analyze_WithOneSnapshot_GivesOnlyTheNotEnoughDataInsight()
         {
             var report = new FinancialAdvisor().Analyze(Ledger());
-            var insight = Assert.Single(report.Insights);
-            Assert.Equal(("More data needed", InsightSeverity.Info), (insight.Title, insight.Severity));
+            var only = Assert.Single(report.Insights);
+            Assert.Equal(("More data needed", InsightSeverity.Info), (only.Title, only.Severity));
             Assert.Contains("enough history", report.Summary);
         }
 
@@ -169,7 +169,7 @@ namespace NetWorthLedger.Tests
         {
             var report = new FinancialReport { Summary = "Sum" };
             report.Insights.AddRange(new[] { Insight(InsightSeverity.Info, "TI"), Insight(InsightSeverity.Warning, "TW"), Insight(InsightSeverity.Alert, "TA") });
-            string rtf = AdvisorRtfBuilder.BuildAdvisorRtf(report);
+            string rtf = Finance.Advisor.AdvisorRtfBuilder.BuildAdvisorRtf(report);
 
             Assert.Contains(@"\cf1 Sum\par", rtf);
             Assert.Contains(@"\cf2\b TI\b0", rtf);
@@ -182,7 +182,7 @@ namespace NetWorthLedger.Tests
         {
             var report = new FinancialReport();
             report.Insights.Add(Insight(InsightSeverity.Info, @"a{b}c\d", "x\r\ny\nz"));
-            string rtf = AdvisorRtfBuilder.BuildAdvisorRtf(report);
+            string rtf = Finance.Advisor.AdvisorRtfBuilder.BuildAdvisorRtf(report);
 
             Assert.Contains(@"\cf2\b a\{b\}c\\d\b0\par \cf0 x\par y\par z\par", rtf);
             Assert.DoesNotContain("a{b}", rtf);
@@ -199,46 +199,43 @@ namespace NetWorthLedger.Tests
         }
 
         static T Bounded<T>(Func<Task<T>> f) => Bounded(() => f().GetAwaiter().GetResult());
-
         static string[] Installed() => Bounded(OllamaManager.GetAvailableModels).installedModels;
 
-        [Fact]
-        public void InstallModel_PullsAndTheServerListsIt()
+        /// <summary>Runs test with the stand-in serving, and stops every stand-in server afterwards.</summary>
+        static void WithServer(Action test)
         {
             StandIn.Start();
-            try
-            {
-                Assert.Equal((true, ""), Bounded(() => OllamaManager.InstallModelAsync("tinymodel:1b")));
-                Assert.Contains("tinymodel:1b", Installed());
-            }
+            try { test(); }
             finally { StandIn.Stop(); }
         }
+
+        [Fact]
+        public void InstallModel_PullsAndTheServerListsIt() => WithServer(() =>
+        {
+            Assert.Equal((true, ""), Bounded(() => OllamaManager.InstallModelAsync("tinymodel:1b")));
+            Assert.Contains("tinymodel:1b", Installed());
+        });
 
         [Fact]
         public void InstallModel_RefusesAnInvalidName()
         {
             StandIn.OnPath();
             var (ok, message) = Bounded(() => OllamaManager.InstallModelAsync("Bad Name!"));
-            Assert.False(ok);
+            Assert.False(ok, message);
             Assert.Contains("invalid", message, StringComparison.OrdinalIgnoreCase);
         }
 
         [Fact]
-        public void UninstallModel_RemovesAModelAndFailsOnAMissingOne()
+        public void UninstallModel_RemovesAModelAndFailsOnAMissingOne() => WithServer(() =>
         {
-            StandIn.Start();
-            try
-            {
-                Assert.Equal(0, StandIn.Run("pull", "gonemodel"));
-                Assert.Equal((true, ""), Bounded(() => OllamaManager.UninstallModelAsync("gonemodel")));
-                Assert.DoesNotContain("gonemodel:latest", Installed());
+            Assert.Equal(0, StandIn.Run("pull", "gonemodel"));
+            Assert.Equal((true, ""), Bounded(() => OllamaManager.UninstallModelAsync("gonemodel")));
+            Assert.DoesNotContain("gonemodel:latest", Installed());
 
-                var (ok, message) = Bounded(() => OllamaManager.UninstallModelAsync("gonemodel"));
-                Assert.False(ok);
-                Assert.Contains("not found", message);
-            }
-            finally { StandIn.Stop(); }
-        }
+            var (ok, message) = Bounded(() => OllamaManager.UninstallModelAsync("gonemodel"));
+            Assert.False(ok, message);
+            Assert.Contains("not found", message);
+        });
 
         [Fact]
         public void IsOllamaInstalled_FindsOllamaExeOnPath()
@@ -262,8 +259,7 @@ namespace NetWorthLedger.Tests
             try
             {
                 Assert.False(StandIn.Running());
-                string error = Bounded(() => OllamaManager.ActiveOllama(out string e) ? "" : e, 30);
-                Assert.Equal("", error);
+                Assert.Equal("", Bounded(() => OllamaManager.ActiveOllama(out string e) ? "" : e, 30));
                 Assert.True(StandIn.Running());
             }
             finally { StandIn.Stop(); }
@@ -276,7 +272,6 @@ namespace NetWorthLedger.Tests
         {
             public readonly Form Form = new() { StartPosition = FormStartPosition.Manual, Text = "Tour" };
             public readonly Panel[] Frame = { new(), new(), new(), new() };
-            public readonly List<Control> Targets = new();
             public readonly HCtrl Help;
 
             public Tour(Rectangle bounds, params Control[] targets)
@@ -284,10 +279,8 @@ namespace NetWorthLedger.Tests
                 var menu = new MenuStrip();
                 menu.Items.Add("File");
                 Form.Controls.Add(menu);
-                Form.MainMenuStrip = menu;
                 foreach (var p in Frame) { p.Visible = false; Form.Controls.Add(p); }
                 Form.Controls.AddRange(targets);
-                Targets.AddRange(targets);
                 Form.Bounds = bounds;
                 Help = new HCtrl(Form, menu, Frame[0], Frame[1], Frame[2], Frame[3]);
                 foreach (var t in targets) Help.addHelpStep(t, "About " + t.GetType().Name, 3, Color.Red);
@@ -330,9 +323,7 @@ namespace NetWorthLedger.Tests
                 Click(f, script.Count > 0 ? script.Dequeue() : "End");
                 return true;
             }))
-            {
                 tour.Help.startHelp();
-            }
 
             Assert.Equal(expected.Split(' ').Select(n => $"Step {n} of 3"), steps);
             Assert.Empty(script); // startHelp returned right after End, not before
@@ -341,23 +332,20 @@ namespace NetWorthLedger.Tests
             Assert.All(tour.Frame, p => Assert.False(p.Visible));
         }
 
+        /// <summary>Target rectangles (in the working area, in fractions of it): roomy, in the bottom-right corner,
+        /// full height, full width.</summary>
         [Theory]
-        [InlineData("below")]
-        [InlineData("above")]
-        [InlineData("beside")]
-        public void CommentsForm_SitsBesideTheTargetInsideTheWorkingArea(string where)
+        [InlineData(0.05, 0.05, 0.1, 0.05)]
+        [InlineData(0.85, 0.88, 0.1, 0.05)]
+        [InlineData(0.3, 0.02, 0.1, 0.9)]
+        [InlineData(0.02, 0.3, 0.95, 0.05)]
+        public void CommentsForm_SitsBesideTheTargetInsideTheWorkingArea(double x, double y, double w, double h)
         {
             Rectangle wa = Screen.PrimaryScreen.WorkingArea;
-            var target = new Button { Text = "Target", Bounds = new Rectangle(20, 40, 120, 40) };
-            Rectangle bounds = where switch
-            {
-                "below" => new Rectangle(wa.Left + 40, wa.Top + 40, 500, 300),
-                "above" => new Rectangle(wa.Left + 40, wa.Bottom - 300, 500, 300),
-                _ => new Rectangle(wa.Left + 40, wa.Top, 500, wa.Height),
-            };
-            using var tour = new Tour(bounds, target);
-            if (where == "above") target.Top = tour.Form.ClientSize.Height - target.Height - 10;
-            if (where == "beside") target.Height = tour.Form.ClientSize.Height - target.Top - 10;
+            var target = new Button { Text = "Target" };
+            using var tour = new Tour(wa, target);
+            target.Bounds = tour.Form.RectangleToClient(new Rectangle(wa.Left + (int)(x * wa.Width), wa.Top + (int)(y * wa.Height),
+                                                                      (int)(w * wa.Width), (int)(h * wa.Height)));
             Rectangle targetRect = target.Parent.RectangleToScreen(target.Bounds);
 
             Rectangle shown = Rectangle.Empty;
@@ -368,20 +356,11 @@ namespace NetWorthLedger.Tests
                 Click(f, "End");
                 return true;
             }))
-            {
                 tour.Help.startHelp();
-            }
 
             Assert.False(shown.IsEmpty, "no CommentsForm was shown");
             Assert.False(shown.IntersectsWith(targetRect), $"{shown} covers the target {targetRect}");
             Assert.True(wa.Contains(shown), $"{shown} is outside the working area {wa}");
-            bool expected = where switch
-            {
-                "below" => shown.Top >= targetRect.Bottom,
-                "above" => shown.Bottom <= targetRect.Top,
-                _ => shown.Left >= targetRect.Right,
-            };
-            Assert.True(expected, $"{shown} is not {where} {targetRect}");
         }
     }
 }

@@ -75,12 +75,14 @@ namespace Finance.Advisor
             // produces valid RTF.
             if (string.IsNullOrEmpty(text))
                 return "";
-            return text
+            text = text
                 .Replace("\\", "\\\\")
                 .Replace("{", "\\{")
                 .Replace("}", "\\}")
                 .Replace("\r\n", "\\par ")
                 .Replace("\n", "\\par ");
+            // RTF text is 7-bit: other characters (accents, bullets) go as \uN? escapes.
+            return string.Concat(text.Select(c => c > 127 ? $"\\u{(short)c}?" : c.ToString()));
         }
 
     }

@@ -61,22 +61,22 @@ namespace HelpControl
         }
 
         /// <summary>
-        /// Below the target when there is room, else above, else to its right or left; then kept
-        /// inside the working area of the target's screen.
+        /// To the right of the target when there is room, else to its left, below or above; then
+        /// kept inside the working area of the target's screen.
         /// </summary>
         private static Point PlaceBeside(Rectangle rect, Size size)
         {
             Rectangle wa = Screen.FromRectangle(rect).WorkingArea;
-            int x = rect.Left, y;
+            int x = rect.Right + 4, y = rect.Top;
 
-            if (rect.Bottom + size.Height <= wa.Bottom)
-                y = rect.Bottom + 4;
-            else if (rect.Top - size.Height >= wa.Top)
-                y = rect.Top - size.Height - 4;
-            else
+            if (x + size.Width > wa.Right)
             {
-                y = rect.Top;
-                x = (rect.Right + size.Width <= wa.Right) ? rect.Right + 4 : rect.Left - size.Width - 4;
+                x = rect.Left - size.Width - 4;
+                if (x < wa.Left)
+                {
+                    x = rect.Left;
+                    y = (rect.Bottom + size.Height <= wa.Bottom) ? rect.Bottom + 4 : rect.Top - size.Height - 4;
+                }
             }
 
             x = Math.Max(wa.Left, Math.Min(x, wa.Right - size.Width));
