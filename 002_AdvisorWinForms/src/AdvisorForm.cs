@@ -501,7 +501,7 @@ namespace Advisor.WinForms
                     cmbModels.Items.Clear();
                     cmbModels.Items.AddRange(installed);
 
-                    string baseModel = "llama3.2.3b";
+                    string baseModel = "llama3.2:3b";
 
                     if (installed.Contains(baseModel))
                         cmbModels.Text = baseModel;

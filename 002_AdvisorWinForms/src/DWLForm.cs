@@ -43,6 +43,7 @@ namespace jDownloader
         async Task Download()
         {
             string csFile = Path.Combine(csDestDir, new Uri(url).Segments.Last());
+            bool bWriting = false;
             try
             {
                 using var client = new HttpClient();
@@ -53,6 +54,7 @@ namespace jDownloader
                 using (var stream = await response.Content.ReadAsStreamAsync())
                 using (var file = new FileStream(csFile, FileMode.Create, FileAccess.Write))
                 {
+                    bWriting = true;
                     byte[] buffer = new byte[81920];
                     long received = 0;
                     int read;
@@ -76,7 +78,8 @@ namespace jDownloader
             catch (Exception ex)
             {
                 // A partial file must not be taken for the whole one later
-                try { File.Delete(csFile); } catch { }
+                if (bWriting)
+                    try { File.Delete(csFile); } catch { }
                 lblInfo.Text = "The download failed: " + ex.Message;
                 btnCancel.Text = "Close";
             }

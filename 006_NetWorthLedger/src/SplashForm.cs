@@ -18,7 +18,7 @@ namespace NetWorthLedger
             ShowInTaskbar = false;
             TopMost = true;
             BackColor = Color.FromArgb(210, 220, 230);
-            Size = new Size(360, 120);
+            Size = new Size(460, 120);
             Rectangle wa = scr.WorkingArea;
             Location = new Point(wa.Left + (wa.Width - Width) / 2, wa.Top + (wa.Height - Height) / 2);
 
