@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Text.Json;
 using Finance.Advisor;
 using Finance.Core;
@@ -81,11 +82,10 @@ namespace NetWorthLedger.Tests
         public void UpdateBalance_ReplacesAnExistingBalanceOnly()
         {
             var fc = Ledger();
-            fc.AddEntity("Sav-1", EntityType.Asset);
+            fc.AddEntity("Sav-1", EntityType.Asset); // defined, but without a balance on D1
             Assert.True(fc.UpdateBalance(D1, "Chk-Main", 1500m));
             Assert.Equal(1500m, fc.GetBalance(D1, "Chk-Main"));
             Assert.Equal(1200m, fc.GetTotal(D1));
-            // An entity with no balance in the snapshot is not added by an update.
             Assert.False(fc.UpdateBalance(D1, "Sav-1", 5m));
             Assert.Throws<InvalidOperationException>(() => fc.GetBalance(D1, "Sav-1"));
         }
@@ -105,10 +105,8 @@ namespace NetWorthLedger.Tests
         {
             var fc = Ledger();
             fc.AddSnapshot(D2, B(("Chk-Main", 1200m))); // no Crd-Visa balance on D2
-
             var json = FCSerializer.SerializeLedger(FCSerializer.ToDto(fc));
             var back = FCDeserializer.FromDto(JsonSerializer.Deserialize<LedgerDto>(json));
-
             Assert.Equal(fc.Entities.Select(e => (e.Name, e.Type, e.InterestRate)), back.Entities.Select(e => (e.Name, e.Type, e.InterestRate)));
             Assert.Equal(new[] { D1, D2 }, back.SnapshotDates);
             Assert.Equal(300m, back.GetBalance(D1, "Crd-Visa"));
@@ -147,11 +145,19 @@ namespace NetWorthLedger.Tests
         }
 
         [Fact]
+        public void Analyze_CountsAMissingBalanceAsZero()
+        {
+            var fc = Ledger();
+            fc.AddSnapshot(D1.AddMonths(1), B(("Chk-Main", 1200m)));
+            var report = new FinancialAdvisor().Analyze(fc);
+            Assert.Contains(report.Insights, i => i.Title == "Debt-free");
+        }
+
+        [Fact]
         public void Analyze_InSpanish_WritesEveryTextInSpanish()
         {
             var en = new FinancialAdvisor().Analyze(Monthly(3, 0m));
             var es = new FinancialAdvisor().Analyze(Monthly(3, 0m), language: AdvisorLanguage.Spanish);
-
             Assert.StartsWith("Este análisis considera todos tus 3 registros disponibles", es.Summary);
             Assert.Contains("En general", es.Summary);
             Assert.Contains(es.Insights, i => i.Title == "Sin deudas");
@@ -170,7 +176,6 @@ namespace NetWorthLedger.Tests
             var report = new FinancialReport { Summary = "Sum" };
             report.Insights.AddRange(new[] { Insight(InsightSeverity.Info, "TI"), Insight(InsightSeverity.Warning, "TW"), Insight(InsightSeverity.Alert, "TA") });
             string rtf = Finance.Advisor.AdvisorRtfBuilder.BuildAdvisorRtf(report);
-
             Assert.Contains(@"\cf1 Sum\par", rtf);
             Assert.Contains(@"\cf2\b TI\b0", rtf);
             Assert.Contains(@"\cf3\b TW\b0", rtf);
@@ -181,10 +186,9 @@ namespace NetWorthLedger.Tests
         public void BuildAdvisorRtf_EscapesBracesBackslashesAndLineBreaks()
         {
             var report = new FinancialReport();
-            report.Insights.Add(Insight(InsightSeverity.Info, @"a{b}c\d", "x\r\ny\nz"));
+            report.Insights.Add(Insight(InsightSeverity.Info, @"a{b}c\d", "x\r\ny\nzé•"));
             string rtf = Finance.Advisor.AdvisorRtfBuilder.BuildAdvisorRtf(report);
-
-            Assert.Contains(@"\cf2\b a\{b\}c\\d\b0\par \cf0 x\par y\par z\par", rtf);
+            Assert.Contains(@"\cf2\b a\{b\}c\\d\b0\par \cf0 x\par y\par z\u233?\u8226?\par", rtf);
             Assert.DoesNotContain("a{b}", rtf);
         }
 
@@ -199,14 +203,14 @@ namespace NetWorthLedger.Tests
         }
 
         static T Bounded<T>(Func<Task<T>> f) => Bounded(() => f().GetAwaiter().GetResult());
+
         static string[] Installed() => Bounded(OllamaManager.GetAvailableModels).installedModels;
 
         /// <summary>Runs test with the stand-in serving, and stops every stand-in server afterwards.</summary>
         static void WithServer(Action test)
         {
             StandIn.Start();
-            try { test(); }
-            finally { StandIn.Stop(); }
+            try { test(); } finally { StandIn.Stop(); }
         }
 
         [Fact]
@@ -231,7 +235,6 @@ namespace NetWorthLedger.Tests
             Assert.Equal(0, StandIn.Run("pull", "gonemodel"));
             Assert.Equal((true, ""), Bounded(() => OllamaManager.UninstallModelAsync("gonemodel")));
             Assert.DoesNotContain("gonemodel:latest", Installed());
-
             var (ok, message) = Bounded(() => OllamaManager.UninstallModelAsync("gonemodel"));
             Assert.False(ok, message);
             Assert.Contains("not found", message);
@@ -251,6 +254,14 @@ namespace NetWorthLedger.Tests
             finally { Environment.SetEnvironmentVariable("PATH", path); }
         }
 
+        /// <summary>Whether p is a stand-in server started by this process (the field after the state in /proc/PID/stat is the parent).</summary>
+        static bool ServerStartedHere(Process p)
+        {
+            try { return File.ReadAllText($"/proc/{p.Id}/cmdline").Contains("ollama-stub.exe\0serve")
+                         && File.ReadAllText($"/proc/{p.Id}/stat").Split(')').Last().Split(' ')[2] == Process.GetCurrentProcess().Id.ToString(); }
+            catch { return false; }
+        }
+
         [Fact]
         public void ActiveOllama_StartsTheServerWhenItIsNotRunning()
         {
@@ -261,6 +272,8 @@ namespace NetWorthLedger.Tests
                 Assert.False(StandIn.Running());
                 Assert.Equal("", Bounded(() => OllamaManager.ActiveOllama(out string e) ? "" : e, 30));
                 Assert.True(StandIn.Running());
+                // The port is shared with any other test run on this machine: make sure this process started the server.
+                Assert.Contains(Process.GetProcesses(), ServerStartedHere);
             }
             finally { StandIn.Stop(); }
         }
@@ -276,8 +289,7 @@ namespace NetWorthLedger.Tests
 
             public Tour(Rectangle bounds, params Control[] targets)
             {
-                var menu = new MenuStrip();
-                menu.Items.Add("File");
+                var menu = new MenuStrip { Items = { "File" } };
                 Form.Controls.Add(menu);
                 foreach (var p in Frame) { p.Visible = false; Form.Controls.Add(p); }
                 Form.Controls.AddRange(targets);
@@ -301,6 +313,13 @@ namespace NetWorthLedger.Tests
             if (f.Visible && f.DialogResult == DialogResult.None) f.DialogResult = DialogResult.Cancel;
         }
 
+        /// <summary>Runs the tour on this thread, giving each CommentsForm to answer (which must close it).</summary>
+        static void RunTour(Tour tour, Action<Form> answer)
+        {
+            using (new Dialogs(handle: f => { if (f is not CommentsForm) return false; answer(f); return true; }))
+                tour.Help.startHelp();
+        }
+
         [Theory]
         [InlineData("Next Next Back Next End", "1 2 3 2 3")]
         [InlineData("Next Next Next End", "1 2 3 3")] // Next on the last step stays there
@@ -311,19 +330,14 @@ namespace NetWorthLedger.Tests
                 new TextBox { Bounds = new Rectangle(200, 60, 150, 25) },
                 new ListBox { Bounds = new Rectangle(20, 150, 300, 150) });
             var script = new Queue<string>(clicks.Split(' '));
-            var steps = new List<string>();
-            var backEnabled = new List<bool>();
-            var framed = new List<bool>();
-            using (new Dialogs(handle: f =>
+            var (steps, backEnabled, framed) = (new List<string>(), new List<bool>(), new List<bool>());
+            RunTour(tour, f =>
             {
-                if (f is not CommentsForm) return false;
                 steps.Add(f.Controls.OfType<Label>().Single(l => l.Text.StartsWith("Step ")).Text);
                 backEnabled.Add(Btn(f, "Back").Enabled);
                 framed.Add(tour.Frame.All(p => p.Visible));
                 Click(f, script.Count > 0 ? script.Dequeue() : "End");
-                return true;
-            }))
-                tour.Help.startHelp();
+            });
 
             Assert.Equal(expected.Split(' ').Select(n => $"Step {n} of 3"), steps);
             Assert.Empty(script); // startHelp returned right after End, not before
@@ -349,14 +363,7 @@ namespace NetWorthLedger.Tests
             Rectangle targetRect = target.Parent.RectangleToScreen(target.Bounds);
 
             Rectangle shown = Rectangle.Empty;
-            using (new Dialogs(handle: f =>
-            {
-                if (f is not CommentsForm) return false;
-                shown = f.Bounds;
-                Click(f, "End");
-                return true;
-            }))
-                tour.Help.startHelp();
+            RunTour(tour, f => { shown = f.Bounds; Click(f, "End"); });
 
             Assert.False(shown.IsEmpty, "no CommentsForm was shown");
             Assert.False(shown.IntersectsWith(targetRect), $"{shown} covers the target {targetRect}");

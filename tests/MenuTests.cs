@@ -45,6 +45,8 @@ namespace NetWorthLedger.Tests
                     F.GetType().GetField("bCloseNoWarning", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(F, true);
                     F.Close();
                     F.Dispose();
+                    // Form1 has no Dispose override for its components: its timers would tick on.
+                    Field<System.ComponentModel.IContainer>(F, "components").Dispose();
                 }
                 SynchronizationContext.SetSynchronizationContext(oldContext);
             }
@@ -83,12 +85,9 @@ namespace NetWorthLedger.Tests
 
         static string Models => Environment.GetEnvironmentVariable("OLLAMA_MODELS")!;
 
-        static string[] Installed() => Task.Run(async () =>
-        {
-            using var client = new HttpClient();
-            using var doc = JsonDocument.Parse(await client.GetStringAsync("http://127.0.0.1:11434/api/tags"));
-            return doc.RootElement.GetProperty("models").EnumerateArray().Select(m => m.GetProperty("name").GetString()!).ToArray();
-        }).Result;
+        /// <summary>The models in the stand-in's store (a file per model holding its name).</summary>
+        static string[] Installed() =>
+            Directory.Exists(Models) ? Directory.GetFiles(Models, "*.model").Select(f => File.ReadAllText(f).Trim()).ToArray() : new string[0];
 
         /// <summary>Loads a model in the running server (an empty prompt), so that it is active.</summary>
         static void Load(string model) => Task.Run(async () =>
@@ -351,7 +350,7 @@ namespace NetWorthLedger.Tests
             }));
             Menu(s.F, "quickStartToolStripMenuItem");   // about 25 s of globes
 
-            Assert.True(columns > 3, "the new snapshot dialog did not appear after the example was loaded");
+            Assert.True(columns > 3, "the new snapshot dialog did not appear after the example was loaded: " + string.Join(" | ", d.Messages));
             Assert.Empty(d.Messages);
             Assert.Empty(Open<Globe>());
             Assert.Equal(DateTime.Today, date);

@@ -333,6 +333,9 @@ namespace Advisor.WinForms
             {
                 // Send question
                 addRtfQuestion(rtxtAnswer, txtQuestion.Text, Color.Green, cmbModels.Text);
+                // Mono's RichTextBox can't delete a selection over several lines, so the streamed
+                // text is dropped by putting back the box as it was before it.
+                string rtfBeforeAnswer = rtxtAnswer.Rtf;
                 var accumulated = new StringBuilder();
                 bool cancelled = false;
 
@@ -367,7 +370,7 @@ namespace Advisor.WinForms
                 // Once everything is received, remove text and add RTF content
                 if (!cancelled && accumulated.Length > 0)
                 {
-                    RemoveLastPlainText(rtxtAnswer, accumulated.Length);
+                    rtxtAnswer.Rtf = rtfBeforeAnswer;
                     rtxtAnswer.SelectionStart = rtxtAnswer.TextLength;
                     rtxtAnswer.SelectionLength = 0;
                     rtxtAnswer.SelectedRtf = MarkdownToRtf.Convert(accumulated.ToString());

@@ -85,7 +85,7 @@ namespace Finance.Advisor
 
             foreach (FinancialEntity e in fc.Entities)
             {
-                decimal balance = fc.GetBalance(lastDate, e.Name);
+                decimal balance = BalanceOrZero(fc, lastDate, e.Name);
 
                 // Asset balances are grouped by name prefix. Categories outside these four count
                 // toward assets but toward no subtotal.
@@ -357,7 +357,7 @@ namespace Finance.Advisor
 
             foreach (FinancialEntity e in fc.Entities)
             {
-                decimal balance = fc.GetBalance(lastDate, e.Name);
+                decimal balance = BalanceOrZero(fc, lastDate, e.Name);
                 if (e.Type == EntityType.Asset)
                 {
                     assets += balance;
@@ -438,8 +438,8 @@ namespace Finance.Advisor
             }
 
             DateTime last = dates.Last();
-            decimal bucketBalance = bucketAssetNames.Sum(n => fc.GetBalance(last, n));
-            decimal totalAssets = fc.Entities.Where(e => e.Type == EntityType.Asset).Sum(e => fc.GetBalance(last, e.Name));
+            decimal bucketBalance = bucketAssetNames.Sum(n => BalanceOrZero(fc, last, n));
+            decimal totalAssets = fc.Entities.Where(e => e.Type == EntityType.Asset).Sum(e => BalanceOrZero(fc, last, e.Name));
             // If total assets are zero or negative, the share is reported as 0 to avoid dividing
             // by them.
             decimal ratio = totalAssets > 0 ? bucketBalance / totalAssets : 0;
@@ -453,8 +453,8 @@ namespace Finance.Advisor
                 int transitions = dates.Count - 1;
                 for (int i = 1; i < dates.Count; i++)
                 {
-                    decimal prev = bucketAssetNames.Sum(n => fc.GetBalance(dates[i - 1], n));
-                    decimal cur = bucketAssetNames.Sum(n => fc.GetBalance(dates[i], n));
+                    decimal prev = bucketAssetNames.Sum(n => BalanceOrZero(fc, dates[i - 1], n));
+                    decimal cur = bucketAssetNames.Sum(n => BalanceOrZero(fc, dates[i], n));
                     if (cur < prev)
                     {
                         decreases++;
@@ -476,7 +476,7 @@ namespace Finance.Advisor
                 string? topName = null;
                 foreach (string name in bucketAssetNames)
                 {
-                    decimal v = fc.GetBalance(last, name);
+                    decimal v = BalanceOrZero(fc, last, name);
                     // The running top starts at zero, so only positive balances can win. On ties,
                     // the first name in entity order is kept.
                     if (v > top)
@@ -503,7 +503,7 @@ namespace Finance.Advisor
             // This insight is intentionally generic: it avoids inventing bank-specific rates.
             List<(string Name, AccountCategory Category, decimal InterestRate, decimal Balance)> assets = fc.Entities
                 .Where(e => e.Type == EntityType.Asset)
-                .Select(e => (Name: e.Name, Category: Classify(e.Name), InterestRate: e.InterestRate, Balance: fc.GetBalance(lastDate, e.Name)))
+                .Select(e => (Name: e.Name, Category: Classify(e.Name), InterestRate: e.InterestRate, Balance: BalanceOrZero(fc, lastDate, e.Name)))
                 .Where(x => x.Balance > 0 && (x.Category == AccountCategory.Checking || x.Category == AccountCategory.Savings || x.Category == AccountCategory.HighYield))
                 .ToList();
 
@@ -597,7 +597,7 @@ namespace Finance.Advisor
         {
             List<(string Name, AccountCategory Category, decimal InterestRate, decimal Balance)> debts = fc.Entities
                 .Where(e => e.Type == EntityType.Liability)
-                .Select(e => (Name: e.Name, Category: Classify(e.Name), InterestRate: e.InterestRate, Balance: fc.GetBalance(lastDate, e.Name)))
+                .Select(e => (Name: e.Name, Category: Classify(e.Name), InterestRate: e.InterestRate, Balance: BalanceOrZero(fc, lastDate, e.Name)))
                 .Where(x => x.Balance > 0)
                 .ToList();
 
@@ -749,6 +749,21 @@ namespace Finance.Advisor
             else
             {
                 report.Summary += Text.GetSummary(InsightCode.FinalHealthy, language);
+            }
+        }
+
+        /// <summary>
+        /// An account with no balance in a snapshot (an empty cell) counts as zero there.
+        /// </summary>
+        private static decimal BalanceOrZero(FC fc, DateTime date, string name)
+        {
+            try
+            {
+                return fc.GetBalance(date, name);
+            }
+            catch (InvalidOperationException)
+            {
+                return 0m;
             }
         }
 
