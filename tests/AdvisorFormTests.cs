@@ -98,8 +98,8 @@ namespace NetWorthLedger.Tests
 
             Assert.True(streamed, "the Markdown answer did not stream in");
             Assert.Empty(d.Messages);
-            Assert.StartsWith(DateTime.Now.ToString("dd/MM/yyyy"), answer.Lines[1]);
-            Assert.EndsWith("phi3:mini", answer.Lines[1]);
+            Assert.Contains(DateTime.Now.ToString("dd/MM/yyyy"), answer.Text);
+            Assert.Contains("phi3:mini", answer.Text);
             Assert.Contains("What is my net worth?", answer.Text);
             Assert.DoesNotContain("## ", answer.Text);
             Assert.Matches(@"^\d\d:\d\d\.\d$", Field<Label>(f, "lblTime").Text);

@@ -8,7 +8,8 @@ namespace Encry
 {
     /// <summary>
     /// Password encryption of the protected ledger files: AES-256-CBC with a key derived from the
-    /// password by PBKDF2 (SHA-256) over a random salt. Layout: Header, salt, IV, cipher text.
+    /// password by PBKDF2 (SHA-256) over a random salt. Layout: Header, salt, IV, then the cipher
+    /// text of Header and the plain bytes.
     /// </summary>
     public static class AesEncryptionHelper
     {
@@ -31,7 +32,9 @@ namespace Encry
             ms.Write(aes.IV, 0, aes.IV.Length);
             using (var enc = aes.CreateEncryptor())
             {
-                byte[] cipher = enc.TransformFinalBlock(plain, 0, plain.Length);
+                // The header is encrypted too: a wrong password can't decrypt it back.
+                byte[] body = Header.Concat(plain).ToArray();
+                byte[] cipher = enc.TransformFinalBlock(body, 0, body.Length);
                 ms.Write(cipher, 0, cipher.Length);
             }
             return ms.ToArray();
@@ -58,7 +61,10 @@ namespace Encry
                 aes.Key = DeriveKey(password ?? "", salt);
                 aes.IV = data.Skip(Header.Length + SaltSize).Take(IvSize).ToArray();
                 using var dec = aes.CreateDecryptor();
-                return dec.TransformFinalBlock(data, start, data.Length - start);
+                byte[] body = dec.TransformFinalBlock(data, start, data.Length - start);
+                if (!body.Take(Header.Length).SequenceEqual(Header))
+                    throw new CryptographicException();
+                return body.Skip(Header.Length).ToArray();
             }
             catch (Exception)
             {

@@ -67,8 +67,7 @@ namespace NetWorthLedger
 
                     CsvExporter.Export(GetDataTableFromGrid(dgv1), filepath, true, ',');
                     messwarning("File " + Path.GetFileName(filepath) + " was successfully saved.");
-                    // Only the CSV path updates pathActiveTable, the title and bNeedToSave here.
-                    // The .nwl path sets only lastTable.
+                    // Both paths update lastTable, pathActiveTable, the title and bNeedToSave.
                     lastTable = pathActiveTable = filepath;
                     this.Text = nwlName + " / " + Path.GetFileName(filepath);
                     bNeedToSave = false;
@@ -104,6 +103,9 @@ namespace NetWorthLedger
                     byte[] rawData = FCSerializer.SerializeLedger(FCSerializer.ToDto(fc));
                     
                     LedgerFileSaver.Save(filepath, rawData,txtpw.Text);
+                    pathActiveTable = filepath;
+                    this.Text = nwlName + " / " + Path.GetFileName(filepath);
+                    bNeedToSave = false;
 
                 }
             }
@@ -320,6 +322,7 @@ namespace NetWorthLedger
                     lastTable = pathActiveTable = filepath;
                     this.Text = nwlName + " / " + Path.GetFileName(filepath);
                     UpdateReport();
+                    bNeedToSave = false;
                     panel7.Visible = false;
                     protectedToolStripMenuItem.Checked = false;
                     txtpw.Text = "";
@@ -384,6 +387,7 @@ namespace NetWorthLedger
                     lastTable = pathActiveTable = filepath;
                     this.Text = nwlName + " / " + Path.GetFileName(filepath);
                     UpdateReport();
+                    bNeedToSave = false;
                     panel7.Visible = true;
                     protectedToolStripMenuItem.Checked = true;
                     bProtected = true;
@@ -999,6 +1003,7 @@ namespace NetWorthLedger
             pathActiveTable = filep;
             this.Text = nwlName + " / " + Path.GetFileName(filep);
             UpdateReport();
+            bNeedToSave = false;
 
             if (csext == ".CSV")
             {

@@ -92,11 +92,23 @@ namespace NetWorthLedger
         }
 
         /// <summary>
+        /// Headers carry the year as year - 2000 (getStringNow), so yy is read as 20yy.
+        /// </summary>
+        private static readonly CultureInfo HeaderCulture = HeaderCultureOf2000s();
+
+        private static CultureInfo HeaderCultureOf2000s()
+        {
+            var ci = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            ci.DateTimeFormat.Calendar.TwoDigitYearMax = 2099;
+            return ci;
+        }
+
+        /// <summary>
         /// Reads a header written as Mmmdd_yy_HHmm, e.g. Jan31_25_1800.
         /// </summary>
         private static DateTime DateFromHeader(string header)
         {
-            if (DateTime.TryParseExact(header, "MMMdd_yy_HHmm", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dt))
+            if (DateTime.TryParseExact(header, "MMMdd_yy_HHmm", HeaderCulture, DateTimeStyles.None, out DateTime dt))
                 return dt;
             throw new FormatException($"The column header {header} is not a date and time such as Jan31_25_1800.");
         }
@@ -325,7 +337,6 @@ namespace NetWorthLedger
             }
             OpenFile(path);
             lastTable = path;
-            bNeedToSave = false;
         }
 
         private void userProfileToolStripMenuItem_Click(object sender, EventArgs e)
@@ -419,7 +430,14 @@ namespace NetWorthLedger
             }
             string? header = askHeader("Modify the date");
             if (header == null) return;
+            string oldHeader = dgv1.Columns[c].HeaderText;
             dgv1.Columns[c].HeaderText = header;
+            if (HasDuplicateHeadersFromColumn2())
+            {
+                dgv1.Columns[c].HeaderText = oldHeader;
+                messerror("Columns with the same data and time are not allowed");
+                return;
+            }
             bNeedToSave = true;
             UpdateReport();
         }
@@ -487,7 +505,6 @@ namespace NetWorthLedger
                 else if (lastTable != "" && File.Exists(lastTable))
                 {
                     OpenFile(lastTable);
-                    bNeedToSave = false;
                 }
             }
             catch (Exception ex)

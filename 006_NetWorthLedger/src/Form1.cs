@@ -429,7 +429,7 @@ namespace NetWorthLedger
                 if (DateTime.TryParseExact(
                         header,
                         "MMMdd_yy_HHmm",
-                        CultureInfo.InvariantCulture,
+                        HeaderCulture,
                         DateTimeStyles.None,
                         out dtHeader))
                 {

@@ -158,8 +158,8 @@ namespace NetWorthLedger
         /// <summary>
         /// The sign comes from the first three letters, case-insensitive: "Crd" and "Lns" are owed
         /// (-), "Chk", "Sav", "Ret" and "Inv" are owned (+). "HYSA" keeps the default "+". For
-        /// example "hysa01" passes, but "hyss01" and "HYSa01" fail, because only the fourth
-        /// character is compared case-sensitively to 'A'.
+        /// example "hysa01" passes, but "hyss01" fails, because after "HYS" the fourth character
+        /// must be an A, in either case, as checkTable accepts it.
         /// </summary>
         private bool checkAccountName(string csname, out string csMasMenos, out string csError )
         {
@@ -194,7 +194,7 @@ namespace NetWorthLedger
             {
                 if (csname.Length > 3)
                 {
-                    if (csname[3] == 'A')
+                    if (csname[3] == 'A' || csname[3] == 'a')
                     {
                         return true;// word HYSA
                     }
