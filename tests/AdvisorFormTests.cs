@@ -200,7 +200,8 @@ namespace NetWorthLedger.Tests
         public void AdvisorForm_from_the_main_program_with_no_model_says_so_and_closes()
         {
             StandIn.Start();
-            foreach (var m in new[] { "phi3:mini", "gemma3:1b", "llama3.2:3b" }) StandIn.Run("rm", m);
+            string store = Environment.GetEnvironmentVariable("OLLAMA_MODELS")!;
+            if (Directory.Exists(store)) Directory.Delete(store, true);
             var f = FromMain("");
             using var d = new Dialogs();
             Assert.True(Pump.Until(() => f.IsDisposed, 60));
