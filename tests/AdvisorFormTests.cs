@@ -33,6 +33,14 @@ namespace NetWorthLedger.Tests
             return Open(new AdvisorForm(main, text));
         }
 
+        /// <summary>The window as Program.Main builds it, with its startup (starting Ollama, the model list) stopped.</summary>
+        AdvisorForm Alone()
+        {
+            var f = new AdvisorForm();
+            Field<System.Windows.Forms.Timer>(f, "timer1").Stop();
+            return Open(f);
+        }
+
         AdvisorForm Open(AdvisorForm f)
         {
             forms.Add(f);
@@ -90,7 +98,7 @@ namespace NetWorthLedger.Tests
         {
             StandIn.Start();
             StandIn.Run("pull", "phi3:mini");
-            var f = Open(new AdvisorForm());
+            var f = Alone();
             var answer = Field<RichTextBox>(f, "rtxtAnswer");
             using var d = new Dialogs();
             bool streamed = false;
@@ -109,7 +117,7 @@ namespace NetWorthLedger.Tests
         public void AdvisorForm_ask_without_ollama_says_it_is_not_available()
         {
             StandIn.Stop();
-            var f = Open(new AdvisorForm());
+            var f = Alone();
             using var d = new Dialogs();
             Ask(f, "phi3:mini", "Anything?");
             Assert.Contains(d.Messages, m => m.StartsWith("Ollama is not available."));
@@ -120,7 +128,7 @@ namespace NetWorthLedger.Tests
         {
             StandIn.Start();
             StandIn.Run("pull", "phi3:mini");
-            var f = Open(new AdvisorForm());
+            var f = Alone();
             var answer = Field<RichTextBox>(f, "rtxtAnswer");
             string question = string.Join(" ", Enumerable.Range(0, 3000).Select(i => "w" + i));
             Ask(f, "phi3:mini", question, () =>
@@ -135,7 +143,7 @@ namespace NetWorthLedger.Tests
         [Fact]
         public void AdvisorForm_chats_are_saved_loaded_and_shown()
         {
-            var f = Open(new AdvisorForm());
+            var f = Alone();
             var answer = Field<RichTextBox>(f, "rtxtAnswer");
             var question = Field<TextBox>(f, "txtQuestion");
             var old = Chats();
@@ -194,6 +202,20 @@ namespace NetWorthLedger.Tests
             Assert.Contains("gemma3:1b", models.Items.Cast<string>());
             Assert.Equal("llama3.2:3b", models.Text);
             Assert.Empty(d.Messages);
+        }
+
+        [Fact]
+        public void AdvisorForm_started_alone_starts_ollama_and_lists_the_models()
+        {
+            StandIn.Stop();
+            StandIn.OnPath();
+            StandIn.Run("pull", "llama3.2:3b");
+            var f = Open(new AdvisorForm());
+            using var d = new Dialogs();
+            var models = Field<ComboBox>(f, "cmbModels");
+            Assert.True(Pump.Until(() => models.Items.Count > 0, 60), string.Join("\n", d.Messages));
+            Assert.True(StandIn.Running());
+            Assert.Equal("llama3.2:3b", models.Text);
         }
 
         [Fact]

@@ -216,9 +216,12 @@ namespace NetWorthLedger.Tests
 
             // Double-clicking the comments opens them in a window of their own.
             Raise(advisor, "OnDoubleClick", EventArgs.Empty);
-            string shown = Get<RichTextBox>(Application.OpenForms.OfType<RtfForm>().Single(), "rtxt1").Text;
-            // Only lines without characters past Latin-1: Mono's RichTextBox.Rtf writes "•" as \'2022.
-            Assert.All(advisor.Lines.Where(l => l.All(c => c < 256)), l => Assert.Contains(l, shown));
+            var shown = Get<RichTextBox>(Application.OpenForms.OfType<RtfForm>().Single(), "rtxt1");
+            Assert.Equal(advisor.Text, shown.Text);
+            Assert.Contains("•", shown.Text);
+            shown.Select(0, 1);
+            Assert.Equal(Color.FromArgb(0, 0, 255), shown.SelectionColor); // the summary's blue
+            Assert.Contains(shown.Lines.Select(l => shown.Text.IndexOf(l)), i => { shown.Select(i, 1); return shown.SelectionFont.Bold; });
         }
 
         [Fact]
@@ -302,6 +305,7 @@ namespace NetWorthLedger.Tests
             values[5] = "1500";
             using (Answer(f, other: ns => ns is NewSnapshot && Later(ns, () => Fill(ns, values)))) Click(f, "addToolStripMenuItem");
             Assert.Equal((12, 9), (Grid(f).Columns.Count, Count(Report(f))));
+            Assert.Equal(11, Grid(f).Columns[11].DisplayIndex); // shown last, where it is saved
             Assert.Equal(3600 + 9500 + 5100 + 14000 + 46500 - 1500 - 12000, Cell(Report(f), 8, 1), 6);
             Assert.Equal(1500.0, Cell(Grid(f), 5, 11));
 
@@ -386,7 +390,7 @@ namespace NetWorthLedger.Tests
                 Assert.Equal("Do you want to save active table?", Assert.Single(d.Messages));
             }
             Assert.False(f.Visible);
-            Assert.EndsWith("lastTable=" + Example, File.ReadAllText(Sett));
+            Assert.Contains("lastTable=" + Example + "\r\n", File.ReadAllText(Sett));
 
             var next = Start(keepSettings: true);
             Assert.Equal(7, Count(Grid(next))); // the last table is open again
@@ -416,6 +420,136 @@ namespace NetWorthLedger.Tests
                 Assert.Equal("Unprotected file must be saved in a .csv file type and you are trying to save it as a .nwl file", d.Messages.Last());
             }
             Assert.Empty(Directory.GetFiles(dir));
+        }
+
+        // ---------------- issue #11 ----------------
+
+        static void ClickHeader(DataGridView g, int c)
+        {
+            Rectangle r = g.GetCellDisplayRectangle(c, -1, false);
+            var e = new MouseEventArgs(MouseButtons.Left, 1, r.X + r.Width / 2, r.Y + r.Height / 2, 0);
+            foreach (string on in new[] { "OnMouseDown", "OnMouseUp", "OnMouseClick" }) Raise(g, on, e);
+        }
+
+        [Fact]
+        public void HeaderClick_SortsTheRowsByTheirBalances()
+        {
+            var f = Start();
+            LoadExample(f);
+            var g = Grid(f);
+            ClickHeader(g, 10);
+            var balances = g.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => Cell(g, r.Index, 10)).ToList();
+            Assert.Equal(balances.OrderBy(b => b), balances);
+            ClickHeader(Report(f), 2);
+            var trend = Report(f).Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => Cell(Report(f), r.Index, 2)).ToList();
+            Assert.Equal(trend.OrderBy(b => b), trend);
+        }
+
+        [Fact]
+        public void InsertedColumn_TakesAnEditedBalance_AndSaves()
+        {
+            var f = Start();
+            LoadExample(f);
+            var g = Grid(f);
+            g.CurrentCell = g.Rows[0].Cells[4];
+            using (Answer(f, text: "2025-02-15 10:00")) Click(f, "insertAColumnToolStripMenuItem");
+            g.CurrentCell = g.Rows[0].Cells[4];
+            g.BeginEdit(true);
+            g.EditingControl.Text = "222";
+            g.EndEdit();
+            g.BeginEdit(false); // opened again and left
+            g.EndEdit();
+            Assert.Equal(222.0, g.Rows[0].Cells[4].Value);
+            using (var d = Answer(f, file: Path.Combine(dir, "ins.csv")))
+            {
+                Click(f, "saveAsToolStripMenuItem");
+                Assert.Equal("File ins.csv was successfully saved.", d.Messages.Last());
+            }
+        }
+
+        [Fact]
+        public void InsertAColumn_EndsTheOpenEdit()
+        {
+            var f = Start();
+            LoadExample(f);
+            var g = Grid(f);
+            g.CurrentCell = g.Rows[0].Cells[4];
+            g.BeginEdit(true);
+            using (Answer(f, text: "2025-02-15 10:00")) Click(f, "insertAColumnToolStripMenuItem");
+            Assert.False(g.IsCurrentCellInEditMode);
+        }
+
+        [Fact]
+        public void AnEmptyCellLeftByItsEditor_SavesAsNoBalance()
+        {
+            var f = Start();
+            LoadExample(f);
+            var g = Grid(f);
+            g.CurrentCell = g.Rows[2].Cells[3]; // Hysa-Online has no January balance
+            g.BeginEdit(false);
+            g.EndEdit();
+            string path = Path.Combine(dir, "empty.csv");
+            using (Answer(f, file: path)) Click(f, "saveAsToolStripMenuItem");
+            Assert.StartsWith("Hysa-Online,+,4.2,,", File.ReadAllLines(path)[3]);
+        }
+
+        // ---------------- issue #10 ----------------
+
+        [Fact]
+        public void WelcomeLeftUnchecked_ComesBackAtTheNextStart_Checked_DoesNot()
+        {
+            int shown = 0;
+            bool dontShow = false;
+            using var d = Answer(null, other: w => w is Introduction && Later(w, () =>
+            {
+                shown++;
+                Get<CheckBox>(w, "checkBox1").Checked = dontShow;
+                Get<RadioButton>(w, "rbDashboard").Checked = true;
+                Get<Button>(w, "btnContinue").PerformClick();
+            }));
+            Start(lastTable: null).Close();
+            Start(keepSettings: true).Close();
+            Assert.Equal(2, shown);
+            dontShow = true;
+            Start(keepSettings: true).Close();
+            Start(keepSettings: true);
+            Assert.Equal(3, shown);
+        }
+
+        [Fact]
+        public void WelcomeFromTheMenu_StaysOpen_AfterATableWasUsed()
+        {
+            var f = Start(lastTable: Example);
+            bool stayed = false;
+            using (Answer(f, other: w => w is Introduction && Later(w, () =>
+            {
+                Pump.Until(() => !w.Visible, 1); // the dialog's own timer has run
+                stayed = w.Visible;
+                Get<Button>(w, "btnContinue").PerformClick();
+            })))
+                Click(f, "welcomeToolStripMenuItem");
+            Assert.True(stayed);
+        }
+
+        [Fact]
+        public void Start_ClosesTheSplashAndFadesIn_BeforeTheWelcomeOrThePasswordPrompt()
+        {
+            foreach (string? last in new[] { null, Path.Combine(AppPaths.GetTablesFolder(), "1234.nwl") })
+            {
+                var seen = new List<(bool, double)>();
+                var f = Start(lastTable: last, show: false);
+                using (Answer(f, other: w =>
+                {
+                    if (w is Introduction || w is GetString) seen.Add((Application.OpenForms.OfType<SplashForm>().Any(), f.Opacity));
+                    return false;
+                }))
+                {
+                    new SplashForm(Screen.PrimaryScreen, f, new Point(10, 10), new Size(900, 600)).Show();
+                    f.Show();
+                    Assert.True(Pump.Until(() => seen.Count > 0, 10));
+                }
+                Assert.Equal((false, 1.0), seen[0]);
+            }
         }
 
         // ---------------- rules ----------------

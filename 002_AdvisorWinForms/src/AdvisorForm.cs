@@ -36,6 +36,7 @@ namespace Advisor.WinForms
         public AdvisorForm()
         {
             InitializeComponent();            
+            timer1.Start();
         }
 
         public AdvisorForm(Form f1, string csFS)

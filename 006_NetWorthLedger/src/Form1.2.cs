@@ -671,6 +671,7 @@ namespace NetWorthLedger
             // lastTable must stay the fifth line, because loadSett reads these values by line
             // position, not by key.
             cs += $"lastTable={lastTable}";
+            cs += $"\r\nshowWelcome={blaunchGuide}";
 
             File.WriteAllText(csAppDataDir + "FT.sett", cs);
 
@@ -735,6 +736,9 @@ namespace NetWorthLedger
                     lastTable = getLineVal(ls[4]);
                 }
                 else lastTable = "";
+
+                if (nl > 5)
+                    blaunchGuide = Convert.ToBoolean(getLineVal(ls[5]));
 
                 csDefaultView = "Details";
             }

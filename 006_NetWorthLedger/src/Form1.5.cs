@@ -218,7 +218,7 @@ namespace NetWorthLedger
                     bAllowUse = chk_use_for_rep.Checked
                 };
                 var report = new FinancialAdvisor().Analyze(fc, profile, language == 1 ? AdvisorLanguage.Spanish : AdvisorLanguage.English);
-                rtxtAdvisor.Rtf = Finance.Advisor.AdvisorRtfBuilder.BuildAdvisorRtf(report);
+                rtxtAdvisor.Rtf = advisorRtf = Finance.Advisor.AdvisorRtfBuilder.BuildAdvisorRtf(report);
             }
             catch (Exception ex)
             {
@@ -254,9 +254,12 @@ namespace NetWorthLedger
             pictureBox1.Image = bm;
         }
 
+        string advisorRtf = "";
+
+        /// <summary>The RTF the report built while the box still shows it; Mono's re-export loses colours and symbols.</summary>
         public string getAdvisorComments()
         {
-            return rtxtAdvisor.Rtf;
+            return rtxtAdvisor.TextLength > 0 ? advisorRtf : rtxtAdvisor.Rtf;
         }
 
         private void updateReportToolStripMenuItem_Click(object sender, EventArgs e)
@@ -408,15 +411,16 @@ namespace NetWorthLedger
 
         private void insertColumnAtSelectedCell()
         {
+            // Commit any in-place edit. Mono commits even an untouched cell and cannot parse its
+            // currency text, so such an edit is dropped instead.
+            if (!dgv1.EndEdit()) { dgv1.CancelEdit(); dgv1.EndEdit(); }
             int c = dgv1.CurrentCell?.ColumnIndex ?? dgv1.Columns.Count;
             c = Math.Max(c, nNumFreezeCols);
             string? header = askHeader("Insert a column");
             if (header == null) return;
 
-            var col = new DataGridViewTextBoxColumn { HeaderText = header, ValueType = typeof(double), Width = nColumnWidth };
-            col.DefaultCellStyle.Format = "C2";
-            col.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
-            dgv1.Columns.Insert(c, col);
+            dgv1.Columns.Insert(c, new DataGridViewTextBoxColumn { HeaderText = header });
+            FormatDgv1a();
             bNeedToSave = true;
         }
 
@@ -442,6 +446,36 @@ namespace NetWorthLedger
             UpdateReport();
         }
 
+        /// <summary>
+        /// Mono's automatic sort parses the currency text ("¤3,250.40") and throws, so a header
+        /// click sorts the rows here by the cells' values: numbers as numbers, the rest as text.
+        /// </summary>
+        private void sortByValues(DataGridView g)
+        {
+            foreach (DataGridViewColumn c in g.Columns) c.SortMode = DataGridViewColumnSortMode.Programmatic;
+            g.ColumnAdded += (s, e) => e.Column.SortMode = DataGridViewColumnSortMode.Programmatic;
+            g.ColumnHeaderMouseClick += (s, e) =>
+            {
+                if (e.ColumnIndex < 0) return;
+                DataGridViewColumn col = g.Columns[e.ColumnIndex];
+                SortOrder order = col.HeaderCell.SortGlyphDirection == SortOrder.Ascending ? SortOrder.Descending : SortOrder.Ascending;
+                int sign = order == SortOrder.Ascending ? 1 : -1;
+                g.Sort(Comparer<DataGridViewRow>.Create((a, b) => a.IsNewRow || b.IsNewRow ? a.IsNewRow.CompareTo(b.IsNewRow)
+                    : sign * compareValues(a.Cells[col.Index].Value, b.Cells[col.Index].Value)));
+                foreach (DataGridViewColumn c in g.Columns) c.HeaderCell.SortGlyphDirection = SortOrder.None;
+                col.HeaderCell.SortGlyphDirection = order;
+            };
+        }
+
+        static int compareValues(object? x, object? y)
+        {
+            string sx = Convert.ToString(x, CultureInfo.CurrentCulture) ?? "", sy = Convert.ToString(y, CultureInfo.CurrentCulture) ?? "";
+            if (double.TryParse(sx, NumberStyles.Any, CultureInfo.CurrentCulture, out double dx) &&
+                double.TryParse(sy, NumberStyles.Any, CultureInfo.CurrentCulture, out double dy))
+                return dx.CompareTo(dy);
+            return string.Compare(sx, sy, StringComparison.CurrentCulture);
+        }
+
         private void dgv1_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
             // Balance cells that still hold text (typed or loaded) show as currency too.
@@ -451,6 +485,15 @@ namespace NetWorthLedger
                 e.Value = d.ToString("C2", CultureInfo.CurrentCulture);
                 e.FormattingApplied = true;
             }
+        }
+
+        private void dgv1_CellEndEdit(object sender, DataGridViewCellEventArgs e)
+        {
+            // Mono keeps a typed balance as text; it is stored as a number, as FormatDgv1a does.
+            DataGridViewCell cell = dgv1.Rows[e.RowIndex].Cells[e.ColumnIndex];
+            if (e.ColumnIndex >= nNumFreezeCols && cell.Value is string s &&
+                double.TryParse(s, NumberStyles.Any, CultureInfo.CurrentCulture, out double d))
+                cell.Value = d;
         }
 
         private void dgv1_KeyDown(object sender, KeyEventArgs e)
@@ -495,17 +538,19 @@ namespace NetWorthLedger
 
         private void timer1_Tick(object sender, EventArgs e)
         {
+            // Waits until the splash has closed and the window has faded in.
+            if (timer2.Enabled) return;
             tick1++;
             timer1.Stop();
             timer1.Enabled = false;
             try
             {
-                if (blaunchGuide)
-                    showWelcome();
-                else if (lastTable != "" && File.Exists(lastTable))
+                if (lastTable != "" && File.Exists(lastTable))
                 {
                     OpenFile(lastTable);
                 }
+                if (blaunchGuide)
+                    showWelcome();
             }
             catch (Exception ex)
             {
@@ -737,13 +782,15 @@ namespace NetWorthLedger
 
         private void welcomeToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            showWelcome();
+            showWelcome(true);
         }
 
-        private void showWelcome()
+        private void showWelcome(bool bFromMenu = false)
         {
-            Introduction intro = new Introduction(this);
+            Introduction intro = new Introduction(this, bFromMenu);
             intro.ShowDialog();
+            // Continue keeps the "don't show again" choice for the next start.
+            if (intro.nWhatToDo >= 0) blaunchGuide = intro.bOpenAgain;
             setLanguage(language);
             if (intro.nWhatToDo == 0)
                 exampleWalkthrough();

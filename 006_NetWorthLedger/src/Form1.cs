@@ -534,6 +534,8 @@ namespace NetWorthLedger
         {
             Formatdgv1();
             Formatdgvr();
+            sortByValues(dgv1);
+            sortByValues(dgvr);
         }
 
         public void Formatdgv1()
@@ -799,9 +801,9 @@ namespace NetWorthLedger
                         continue;
 
                     object value = row.Cells[col.Index].Value;
-                    // DataTable cells cannot hold null, so empty grid cells are stored as
-                    // DBNull.Value.
-                    dataRow[idx] = value ?? DBNull.Value;
+                    // DataTable cells cannot hold null, so empty grid cells (null, or "" left by an
+                    // editor) are stored as DBNull.Value.
+                    dataRow[idx] = value is null or "" ? DBNull.Value : value;
                     idx++;
                 }
 

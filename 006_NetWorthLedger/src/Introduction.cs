@@ -8,6 +8,7 @@ namespace NetWorthLedger
     public class Introduction : Form
     {
         Form1 f1;
+        bool bFromMenu;
 
         /// <summary>
         /// Stays -1 if the dialog closes without Continue, including the automatic close for
@@ -44,11 +45,12 @@ namespace NetWorthLedger
         private Label label2;
         private System.Windows.Forms.Timer timer1;
 
-        public Introduction(Form1 f1)
+        public Introduction(Form1 f1, bool bFromMenu = false)
         {
             InitializeComponent();
             Init();
             this.f1 = f1;            
+            this.bFromMenu = bFromMenu;
 
             timer1.Enabled = true;
             tick = 0;
@@ -193,9 +195,9 @@ namespace NetWorthLedger
                 timer1.Stop();
                 timer1.Enabled = false;
                 timer1.Dispose();
-                // A non-empty lastTable means the app was used before, so the dialog closes on its
-                // own and nWhatToDo stays -1.
-                if (f1.lastTable != "")  // USER HAS ALREADY USED IT
+                // At start, a non-empty lastTable means the app was used before, so the dialog
+                // closes on its own and nWhatToDo stays -1. Opened from the Help menu it stays.
+                if (f1.lastTable != "" && !bFromMenu)  // USER HAS ALREADY USED IT
                 {
                     Close();
                 }

@@ -352,6 +352,7 @@ namespace NetWorthLedger
             newCol.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
 
             target.Columns.Add(newCol);
+            newCol.DisplayIndex = target.Columns.Count - 1; // Mono's clone keeps the template's place
 
             // Crear filas si hace falta
             if (target.Rows.Count < source.Rows.Count)

@@ -21,6 +21,8 @@ namespace NetWorthLedger
             string csrtf1 = f1.getAdvisorComments();
             // Every \fs size in the text becomes 18 half-points.
             csrtf1 = ChangeRtfFont(csrtf1, "Consolas", 9);
+            // Under Mono, colours set before the box has its window are lost when it is shown.
+            _ = rtxt1.Handle;
             this.rtxt1.Rtf = csrtf1;
             rtxt1.SelectAll();
             rtxt1.SelectionIndent = 10;           // left margin
