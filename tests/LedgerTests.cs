@@ -458,7 +458,7 @@ namespace NetWorthLedger.Tests
             g.EditingControl.Text = "222";
             g.EndEdit();
             g.BeginEdit(false); // opened again and left
-            g.EndEdit();
+            Assert.True(g.EndEdit());
             Assert.Equal(222.0, g.Rows[0].Cells[4].Value);
             using (var d = Answer(f, file: Path.Combine(dir, "ins.csv")))
             {

@@ -571,6 +571,7 @@ namespace NetWorthLedger
             toolTip1.SetToolTip(dgv1, "Right-click to access a context menu.\r\nSelect some accounts and Update Report (Ctrl U) to get partial reports. ");
             dgv1.CellFormatting += dgv1_CellFormatting;
             dgv1.CellEndEdit += dgv1_CellEndEdit;
+            dgv1.EditingControlShowing += dgv1_EditingControlShowing;
             dgv1.KeyDown += dgv1_KeyDown;
             dgv1.MouseDown += dgv1_MouseDown;
             dgv1.MouseEnter += dgv1_MouseEnter;

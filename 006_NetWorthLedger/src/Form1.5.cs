@@ -411,9 +411,7 @@ namespace NetWorthLedger
 
         private void insertColumnAtSelectedCell()
         {
-            // Commit any in-place edit. Mono commits even an untouched cell and cannot parse its
-            // currency text, so such an edit is dropped instead.
-            if (!dgv1.EndEdit()) { dgv1.CancelEdit(); dgv1.EndEdit(); }
+            dgv1.EndEdit(); // commit any in-place edit
             int c = dgv1.CurrentCell?.ColumnIndex ?? dgv1.Columns.Count;
             c = Math.Max(c, nNumFreezeCols);
             string? header = askHeader("Insert a column");
@@ -494,6 +492,14 @@ namespace NetWorthLedger
             if (e.ColumnIndex >= nNumFreezeCols && cell.Value is string s &&
                 double.TryParse(s, NumberStyles.Any, CultureInfo.CurrentCulture, out double d))
                 cell.Value = d;
+        }
+
+        private void dgv1_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+        {
+            // Mono commits even an untouched cell and cannot parse its currency text back, so the
+            // editor of a balance shows the plain number.
+            if (dgv1.CurrentCell.ColumnIndex >= nNumFreezeCols && dgv1.CurrentCell.Value is double or decimal)
+                e.Control.Text = Convert.ToString(dgv1.CurrentCell.Value, CultureInfo.CurrentCulture);
         }
 
         private void dgv1_KeyDown(object sender, KeyEventArgs e)
