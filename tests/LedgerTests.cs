@@ -446,13 +446,16 @@ namespace NetWorthLedger.Tests
         }
 
         [Fact]
-        public void InsertedColumn_TakesAnEditedBalance_AndSaves()
+        public void InsertAColumn_EndsTheOpenEdit_AndTheColumnTakesAnEditedBalanceAndSaves()
         {
             var f = Start();
             LoadExample(f);
             var g = Grid(f);
             g.CurrentCell = g.Rows[0].Cells[4];
+            g.BeginEdit(true);
             using (Answer(f, text: "2025-02-15 10:00")) Click(f, "insertAColumnToolStripMenuItem");
+            Assert.False(g.IsCurrentCellInEditMode);
+
             g.CurrentCell = g.Rows[0].Cells[4];
             g.BeginEdit(true);
             g.EditingControl.Text = "222";
@@ -465,18 +468,6 @@ namespace NetWorthLedger.Tests
                 Click(f, "saveAsToolStripMenuItem");
                 Assert.Equal("File ins.csv was successfully saved.", d.Messages.Last());
             }
-        }
-
-        [Fact]
-        public void InsertAColumn_EndsTheOpenEdit()
-        {
-            var f = Start();
-            LoadExample(f);
-            var g = Grid(f);
-            g.CurrentCell = g.Rows[0].Cells[4];
-            g.BeginEdit(true);
-            using (Answer(f, text: "2025-02-15 10:00")) Click(f, "insertAColumnToolStripMenuItem");
-            Assert.False(g.IsCurrentCellInEditMode);
         }
 
         [Fact]
