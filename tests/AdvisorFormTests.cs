@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Advisor.WinForms;
 using jDownloader;
 using Xunit;
@@ -102,13 +103,22 @@ namespace NetWorthLedger.Tests
             var answer = Field<RichTextBox>(f, "rtxtAnswer");
             using var d = new Dialogs();
             bool streamed = false;
-            Ask(f, "phi3:mini", "What is my net worth?", () => streamed = Pump.Until(() => answer.Text.Contains("## phi3:mini")));
+            string typed = "";
+            const string question = "What is my net worth?\r\nIs C:\\{Docs} → 5 € safe?";
+            Ask(f, "phi3:mini", question, () =>
+            {
+                streamed = Pump.Until(() => answer.Text.Contains("## phi3:mini"));
+                typed = answer.Text;
+                // Ctrl+Enter again while the answer streams asks nothing more.
+                Call(f, "txtQuestion_KeyDown", Field<TextBox>(f, "txtQuestion"), new KeyEventArgs(Keys.Control | Keys.Enter));
+            });
 
             Assert.True(streamed, "the Markdown answer did not stream in");
             Assert.Empty(d.Messages);
-            Assert.Contains(DateTime.Now.ToString("dd/MM/yyyy"), answer.Text);
+            Assert.Single(Regex.Matches(answer.Text, Regex.Escape(DateTime.Now.ToString("dd/MM/yyyy"))));
             Assert.Contains("phi3:mini", answer.Text);
-            Assert.Contains("What is my net worth?", answer.Text);
+            Assert.Contains("What is my net worth?\nIs C:\\{Docs} → 5 € safe?", typed); // the question as typed
+            Assert.EndsWith("\nIs C:\\{Docs} → 5 € safe?", answer.Text.TrimEnd()); // the answer's last line
             Assert.DoesNotContain("## ", answer.Text);
             Assert.Matches(@"^\d\d:\d\d\.\d$", Field<Label>(f, "lblTime").Text);
         }

@@ -384,6 +384,14 @@ namespace NetWorthLedger.Tests
             var f = Start();
             LoadExample(f);
             Grid(f).Rows[0].Cells[3].Value = 1.0;
+            Get<TextBox>(f, "txtpw").Text = "1234"; // Yes, but a protected save to the example's .csv is refused
+            using (var d = Answer(f))
+            {
+                f.Close();
+                Assert.StartsWith("Protected file must be saved", d.Messages.Last());
+            }
+            Assert.True(f.Visible); // the change is not lost
+            Get<TextBox>(f, "txtpw").Text = "";
             using (var d = Answer(f, msg: _ => DialogResult.No))
             {
                 f.Close();

@@ -218,6 +218,8 @@ namespace NetWorthLedger.Tests
         {
             Assert.Equal((true, ""), Bounded(() => OllamaManager.InstallModelAsync("tinymodel:1b")));
             Assert.Contains("tinymodel:1b", Installed());
+            // The progress lines name the model; a 404 in its tag is no error.
+            Assert.Equal((true, ""), Bounded(() => OllamaManager.InstallModelAsync("gemma3:404m")));
         });
 
         [Fact]
@@ -344,6 +346,26 @@ namespace NetWorthLedger.Tests
             Assert.Equal(steps.Select(s => s != "Step 1 of 3"), backEnabled);
             Assert.All(framed, Assert.True);
             Assert.All(tour.Frame, p => Assert.False(p.Visible));
+        }
+
+        [Fact]
+        public void StartHelp_SkipsTheStepsItCannotShow_AndColoursAMenuItemPastASeparator()
+        {
+            var target = new Button { Text = "Go", Bounds = new Rectangle(20, 60, 100, 30) };
+            using var tour = new Tour(new Rectangle(60, 60, 600, 400), target);
+            var menu = tour.Form.Controls.OfType<MenuStrip>().Single();
+            ((ToolStripMenuItem)menu.Items[0]).DropDownItems.Add(new ToolStripMenuItem("Open") { Name = "mnuOpen" });
+            menu.Items.Insert(0, new ToolStripSeparator());
+            var context = new ContextMenuStrip { Items = { new ToolStripMenuItem("Copy") { Name = "mnuCopy" } } };
+            tour.Help.helpSteps.Clear();
+            tour.Help.addHelpStep(context, "mnuCopy", "No owner control", 3, Color.Red);
+            tour.Help.addHelpStep(target, "The button", 3, Color.Red);
+            tour.Help.addHelpStep(menu, "mnuOpen", "The menu item", 3, Color.Red);
+            tour.Help.addHelpStep(context, target, "mnuPaste", "No such item", 3, Color.Red);
+            var steps = new List<string>();
+            RunTour(tour, f => { steps.Add(f.Controls.OfType<Label>().Single(l => l.Text.StartsWith("Step ")).Text); Click(f, "Next"); });
+
+            Assert.Equal(new[] { "Step 2 of 4", "Step 3 of 4" }, steps); // and Next past the last shown step ends the tour
         }
 
         /// <summary>Target rectangles (in the working area, in fractions of it): roomy, in the bottom-right corner,

@@ -85,9 +85,9 @@ namespace Advisor.WinForms
             // Add the datatime
             rtxt.SelectionStart = rtxt.TextLength;
             rtxt.SelectedRtf = ColoredRtf(combined + @"\par ", Color.Blue, 18);
-            // Add the question
+            // Add the question, escaped and with its line breaks kept
             rtxt.SelectionStart = rtxt.TextLength;
-            rtxt.SelectedRtf = ColoredRtf(txtq + @"\par ", colq, 20);
+            rtxt.SelectedRtf = ColoredRtf(MarkdownToRtf.EscapeRtf(txtq).Replace("\r\n", @"\par ").Replace("\n", @"\par ") + @"\par ", colq, 20);
         }
 
         void RemoveLastPlainText(RichTextBox rtxt, int charCount)
@@ -147,8 +147,9 @@ namespace Advisor.WinForms
                 yield break;
             }
 
+            // An error status (e.g. the model is missing) is shown to the user with Ollama's message.
             if (!response.IsSuccessStatusCode)
-                yield break;
+                throw new HttpRequestException($"{(int)response.StatusCode} {response.ReasonPhrase}: {await response.Content.ReadAsStringAsync()}");
 
             using Stream stream = await response.Content.ReadAsStreamAsync(cancellationToken);
             using var reader = new StreamReader(stream, Encoding.UTF8);
@@ -288,6 +289,7 @@ namespace Advisor.WinForms
 
         private async Task Ask()
         {
+            if (_stopwatch != null) return; // a question is still being answered
             _cts = new CancellationTokenSource();
 
             if (!bOllamaChecked)
@@ -348,6 +350,8 @@ namespace Advisor.WinForms
 
                         rtxtAnswer.Invoke(() => {
                             bool atBottom = IsScrolledToBottom(rtxtAnswer);
+                            var scrollPos = new Point();
+                            SendMessage(rtxtAnswer.Handle, EM_GETSCROLLPOS, IntPtr.Zero, ref scrollPos);
                             SendMessage(rtxtAnswer.Handle, 
                                            WM_SETREDRAW, 
                                            IntPtr.Zero, 
@@ -357,11 +361,13 @@ namespace Advisor.WinForms
                             rtxtAnswer.AppendText(textChunk);
                             rtxtAnswer.SelectionStart = rtxtAnswer.TextLength;
                             rtxtAnswer.SelectionLength = 0;
-                            rtxtAnswer.ScrollToCaret();
+                            if (atBottom) rtxtAnswer.ScrollToCaret();
 
                             SendMessage(rtxtAnswer.Handle, WM_SETREDRAW, (IntPtr)1, IntPtr.Zero);
                             rtxtAnswer.Invalidate(); 
+                            // A reader who scrolled up keeps the place being read.
                             if (atBottom) ScrollToBottom(rtxtAnswer);
+                            else SendMessage(rtxtAnswer.Handle, EM_SETSCROLLPOS, IntPtr.Zero, ref scrollPos);
                         });
                     }
                 }
@@ -478,6 +484,7 @@ namespace Advisor.WinForms
             }
             catch (Exception ex)
             {
+                jtrols.CloseMarquee();
                 MessageBox.Show(ex.Message);
                 return;
             }
@@ -516,6 +523,7 @@ namespace Advisor.WinForms
             }
             catch (Exception ex)
             {
+                jtrols.CloseMarquee();
                 MessageBox.Show("Error trying to check ollama models installed.\r\n" + ex.Message +
                     "Check if ollama is installed and try again.\r\n" +
                     "You may download Ollama installer from https://ollama.com/download");

@@ -83,9 +83,9 @@ internal class MarkdownToRtf
             if (trimmed.StartsWith("- ") || trimmed.StartsWith("* "))
             {
                 string item = trimmed.Substring(2);
-                // Indent is in twips (200 = 10 pt) and is reset before \par so it does not leak
-                // into the next line.
-                rtf.AppendLine(@"\li200\bullet\tx200 " + ProcessInline(item) + @"\li0\par");
+                // Indent is in twips (200 = 10 pt). A paragraph takes the indent it has at its \par,
+                // so it is reset after \par and does not leak into the next line.
+                rtf.AppendLine(@"\li200\bullet\tx200 " + ProcessInline(item) + @"\par\li0");
                 continue;
             }
 
@@ -159,11 +159,11 @@ internal class MarkdownToRtf
         return result.ToString();
     }
 
-    private static string EscapeRtf(string text)
+    internal static string EscapeRtf(string text)
     {
         // Backslash must be replaced first, or the backslashes added for braces and accents would
-        // be doubled.
-        return text
+        // be doubled. Other non-ASCII characters (dashes, quotes, emoji) go as \uN? escapes.
+        return string.Concat(text
             .Replace("\\", "\\\\")
             .Replace("{", "\\{")
             .Replace("}", "\\}")
@@ -182,6 +182,7 @@ internal class MarkdownToRtf
             .Replace("ü", "\\'fc")
             .Replace("Ü", "\\'dc")
             .Replace("¿", "\\'bf")
-            .Replace("¡", "\\'a1");
+            .Replace("¡", "\\'a1")
+            .Select(c => c > 127 ? $"\\u{(short)c}?" : c.ToString()));
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 
@@ -47,12 +48,13 @@ namespace HelpControl
                 return;
             }
 
-            // No exit condition in the loop header: only a 0 result ends the tour. A result of -2
-            // (unprocessable step) or -1 on the first step leaves i unchanged, so the same step is
-            // shown again.
+            // No exit condition in the loop header: a 0 result ends the tour. A step that cannot be
+            // shown (-2) is skipped, and skipping past the last step also ends the tour.
             for (i = 0; ; )
             {
                 int erg = processStep(helpSteps[i], i, n);
+                if (erg == -2 && ++i == n)
+                    return;
 
                 // Forward on the last step stays on the last step instead of ending, so with n = 3
                 // pressing next on step index 2 re-shows index 2.
@@ -250,7 +252,7 @@ namespace HelpControl
         {
             highlightControl(ctrl, linewidth, col, out Rectangle rect);
 
-            CommentsForm form = new CommentsForm(comment, rect, stepNumber, numberOfSteps);
+            using CommentsForm form = new CommentsForm(comment, rect, stepNumber, numberOfSteps);
             form.ShowDialog();
 
             // The panels are hidden only after the modal dialog closes, so the frame stays visible
@@ -278,7 +280,7 @@ namespace HelpControl
         {
             highlightControl(ctrl1, ctrl2, linewidth, col, out Rectangle rect);
 
-            CommentsForm form = new CommentsForm(comment, rect, stepNumber, numberOfSteps);
+            using CommentsForm form = new CommentsForm(comment, rect, stepNumber, numberOfSteps);
             form.ShowDialog();
             hideBoundPanels();
             return form.whattodo;
@@ -307,7 +309,7 @@ namespace HelpControl
             highlightMenuItem(menustrip, itemname, linewidth, col, out Rectangle rect);
             SetColorToItem(menustrip, itemname, col);
 
-            CommentsForm form = new CommentsForm(comment, rect, stepNumber, numberOfSteps);
+            using CommentsForm form = new CommentsForm(comment, rect, stepNumber, numberOfSteps);
             form.ShowDialog();
 
             // Restores the colour to black, not to the item's previous colour.
@@ -352,9 +354,8 @@ namespace HelpControl
 
         public void SetColorToItem(MenuStrip menuStrip, string itemName, Color color)
         {
-            // The foreach casts every top-level item to ToolStripMenuItem, so the top level is
-            // expected to hold only menu items.
-            foreach (ToolStripMenuItem item in menuStrip.Items)
+            // Separators, text boxes and combo boxes on the top level hold no menu item to colour.
+            foreach (ToolStripMenuItem item in menuStrip.Items.OfType<ToolStripMenuItem>())
             {
                 if (item.Name == itemName)
                 {
@@ -484,16 +485,16 @@ namespace HelpControl
 
             var targetItem = FindAndOpenTargetItem(contextMenu.Items, itemname, out rect);
 
-            // A missing item is reported as -1, so the tour goes back a step rather than ending.
+            // A missing item is reported as -2, so the tour skips the step.
             if (targetItem == null || rect.IsEmpty)
             {
                 contextMenu.AutoClose = true;
-                return -1;
+                return -2;
             }
 
             targetItem.ForeColor = col;
 
-            CommentsForm form = new CommentsForm(comment, rect, stepNumber, numberOfSteps);
+            using CommentsForm form = new CommentsForm(comment, rect, stepNumber, numberOfSteps);
             form.ShowDialog();
 
 

@@ -55,9 +55,8 @@ namespace NetWorthLedger
 
                     filepath = saveFileDialog1.FileName;
                     csFileExtension = Path.GetExtension(filepath);
-                    // The extension check is case-sensitive, so a name ending in ".CSV" is
-                    // rejected.
-                    if (csFileExtension != ".csv")
+                    // The extension check ignores case, as loading does.
+                    if (!csFileExtension.Equals(".csv", StringComparison.OrdinalIgnoreCase))
                     {
                         string cmess = "Unprotected file must be saved in a .csv file type " +
                                         "and you are trying to save it as a " + csFileExtension + " file";
@@ -89,7 +88,7 @@ namespace NetWorthLedger
                     // the save is rejected for a wrong extension.
                     lastTable = filepath = saveFileDialog1.FileName;
                     csFileExtension = Path.GetExtension(filepath);
-                    if (csFileExtension != ".nwl")
+                    if (!csFileExtension.Equals(".nwl", StringComparison.OrdinalIgnoreCase))
                     {
                         string cmess = "Protected file must be saved in a .nwl file type " +
                                       "and you are trying to save it as a " + csFileExtension + " file";
@@ -377,11 +376,11 @@ namespace NetWorthLedger
                     LedgerDto dto = LedgerFileLoader.LoadAndDecrypt(filepath, txtpw.Text);
                     fc = FCDeserializer.FromDto(dto);
 
+                    // As on the CSV path, _loading keeps the filling of the grid from counting as
+                    // user edits.
+                    _loading = true;
                     BuildGridFromFC(dgv1, fc);
                     FormatDgv1a();
-
-                    // The .nwl path never sets _loading to true before filling the grid. This line
-                    // only makes sure it is false afterwards.
                     _loading = false;
 
                     lastTable = pathActiveTable = filepath;
@@ -393,9 +392,10 @@ namespace NetWorthLedger
                     bProtected = true;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                messerror("Wrong password");
+                // Only a failed decryption (InvalidOperationException) means a wrong password.
+                messerror(ex is InvalidOperationException ? "Wrong password" : ex.Message);
                 txtpw.Focus();
             }
         }
@@ -1112,9 +1112,9 @@ namespace NetWorthLedger
                             saveAs();
                         else
                             save();
-                        // Returns 0 even if the save is abandoned or fails inside saveAs or save,
-                        // so the caller goes ahead.
-                        return 0;
+                        // A save abandoned or failed inside saveAs or save leaves the changes
+                        // unsaved, and the caller stops as on Cancel.
+                        return bNeedToSave ? -1 : 0;
 
                     case DialogResult.No:  //donot save and exit
                         // Answering No clears the grid the same way CloseTable does, but leaves

@@ -433,7 +433,7 @@ namespace NetWorthLedger
                         DateTimeStyles.None,
                         out dtHeader))
                 {
-                    return dtHeader.ToString("MM/dd/yyyy HHmm");
+                    return dtHeader.ToString("MM/dd/yyyy HHmm", HeaderCulture);
                 }
 
                 return header;
@@ -908,8 +908,8 @@ namespace NetWorthLedger
                 if (txtpw.Text == "")
                 {
                     string ext = Path.GetExtension(pathActiveTable);
-                    // Comparison is case-sensitive, so a path ending in ".CSV" is rejected here.
-                    if (ext != ".csv")
+                    // Comparison ignores case, as loading does.
+                    if (!ext.Equals(".csv", StringComparison.OrdinalIgnoreCase))
                     {
                         MessageBox.Show($"Unprotected file must be saved in a .csv file type and you are trying to save it as a {ext} file, use Save as option.",
                                         nwlName, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -930,9 +930,8 @@ namespace NetWorthLedger
                 else
                 {
                     string ext = Path.GetExtension(pathActiveTable);
-                    // Comparison is case-sensitive, unlike UpdateProtectedAccoExtension, which
-                    // lower-cases the extension.
-                    if (ext != ".nwl")
+                    // Comparison ignores case, as loading does.
+                    if (!ext.Equals(".nwl", StringComparison.OrdinalIgnoreCase))
                     {
                         MessageBox.Show($"Protected file must be saved in a .nwl file type and the file loaded is a {ext} file, use Save as option.",
                                         nwlName, MessageBoxButtons.OK, MessageBoxIcon.Error);

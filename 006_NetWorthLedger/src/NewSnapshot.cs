@@ -427,7 +427,7 @@ namespace NetWorthLedger
                     {
                         MessageBox.Show(
                             $"Last date recorded={LastDateRecorded}\r\n" +
-                            $"New snapshot date={dateTimePicker1.Value}\r\n" +
+                            $"New snapshot date={datenew}\r\n" +
                             $"You are trying to add a snapshot that is older than the last one recorded" );
 
                         return; //Means that you do not want to add this column of money

@@ -69,8 +69,8 @@ namespace NetWorthLedger
 
             g.TextRenderingHint = TextRenderingHint.AntiAlias;
 
-            Font font7 = new("Segoe UI", 9);
-            Font?
+            using Font font7 = new("Segoe UI", 9);
+            using Font?
                 fontsbold7 = new("Segoe UI", 9, FontStyle.Bold);
             Brush brushblack = Brushes.Black;
 
@@ -139,7 +139,8 @@ namespace NetWorthLedger
 
 
             g.DrawString(dat.datetimemin, font7, brushblack, r1, formatleft);
-            g.DrawString(dat.datetimemax, font7, brushblack, r1, format);
+            using StringFormat formatright = new() { Alignment = StringAlignment.Far };
+            g.DrawString(dat.datetimemax, font7, brushblack, r1, formatright);
 
             int count = x.Count;
             int delta = 3;
@@ -195,6 +196,7 @@ namespace NetWorthLedger
             pengr.Dispose();
             penblue.Dispose();
             penred.Dispose();
+            g.Dispose();
 
             return bm;
         }
@@ -204,9 +206,8 @@ namespace NetWorthLedger
         /// </summary>
         private void CalculateMaxsMins(out double xmin, out double xmax, out double ymin, out double ymax)
         {
-            xmin = ymin = x[0];
-            // xmax is seeded from y[0], not x[0]. The loop still compares it against every x.
-            xmax = ymax = y[0];
+            xmin = xmax = x[0];
+            ymin = ymax = y[0];
             for (int i = 0, c = x.Count; i < c; i++)
             {
                 if (x[i] < xmin) xmin = x[i];
@@ -255,7 +256,7 @@ namespace NetWorthLedger
             xx1 = xmaxr - xminr;
             // Power of ten below the span. A span of 4500 gives 1000.
             o2 = (float)Math.Pow(10, (int)Math.Log10(xx1));
-            if (xmaxr / o2 > (1e6)) /* overflow */
+            if (Math.Abs(xmaxr) / o2 > (1e6)) /* overflow */
             {
                 pmin = pmax = pdelta = pdeltamin = 0;
                 return false;

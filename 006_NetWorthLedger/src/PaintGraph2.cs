@@ -68,13 +68,13 @@ namespace NetWorthLedger
             bm = new(wpic, hpic);
             g = Graphics.FromImage(bm);
 
-            Font font9 = new("Calibri", 10);
-            Font fontsbold9 = new Font("Calibri", 10, FontStyle.Bold);
+            using Font font9 = new("Calibri", 10);
+            using Font fontsbold9 = new Font("Calibri", 10, FontStyle.Bold);
             Brush brushblack = Brushes.Black;
-            StringFormat format = new();
+            using StringFormat format = new();
             format.Alignment = StringAlignment.Center;
 
-            StringFormat formatleft = new StringFormat();
+            using StringFormat formatleft = new StringFormat();
             formatleft.Alignment = StringAlignment.Near;
 
 
@@ -123,7 +123,8 @@ namespace NetWorthLedger
             RectangleF r1 = new(x: mlef, y: hpic - mdow + 3, width: wpic - mrig - mlef, height: 16);
 
             g.DrawString(dat.datetimemin, font9, brushblack, r1, formatleft);
-            g.DrawString(dat.datetimemax, font9, brushblack, r1, format);
+            using StringFormat formatright = new() { Alignment = StringAlignment.Far };
+            g.DrawString(dat.datetimemax, font9, brushblack, r1, formatright);
 
 
             int count = x.Count;
@@ -199,14 +200,15 @@ namespace NetWorthLedger
             pengreen.Dispose();
             brushbarneg.Dispose();
             brushbarpos.Dispose();
+            g.Dispose();
 
             return bm;
         }
 
         private void CalculateMaxsMins(out double xmin, out double xmax, out double ymin, out double ymax)
         {
-            xmin = ymin = x[0];
-            xmax = ymax = y[0];
+            xmin = xmax = x[0];
+            ymin = ymax = y[0];
             for (int i = 0, c = x.Count; i < c; i++)
             {
                 if (x[i] < xmin) xmin = x[i];
@@ -251,7 +253,7 @@ namespace NetWorthLedger
 
             xx1 = xmaxr - xminr;
             o2 = (float)Math.Pow(10, (int)Math.Log10(xx1));
-            if (xmaxr / o2 > (1e6)) /* overflow */
+            if (Math.Abs(xmaxr) / o2 > (1e6)) /* overflow */
             {
                 pmin = pmax = pdelta = pdeltamin = 0;
                 return false;

@@ -39,8 +39,8 @@ namespace NetWorthLedger
 
         }
         /// <summary>
-        /// The font regex replaces the name before each ';' that follows a \fN tag. That covers
-        /// every font-table entry, not just the first one.
+        /// The font regex replaces the name before each ';' in a {\fN ...} group, after any control
+        /// words such as \fnil\fcharset0. That covers every font-table entry, not just the first one.
         /// </summary>
         private string ChangeRtfFont(string rtf, string newFont, int newSizePt)
         {
@@ -56,7 +56,7 @@ namespace NetWorthLedger
             // Change the first font definition (inside the \fonttbl{...} braces)
             rtf = Regex.Replace(
                 rtf,
-                @"(?<=\\f\d+\s[^;]*?)[\w\s]+(?=;)",
+                @"(?<=\{\\f\d+[^;]*?\s)[\w\s]+(?=;)",
                 newFont);
 
             return rtf;

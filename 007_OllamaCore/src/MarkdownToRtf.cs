@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 
 namespace Ollama.Core
@@ -25,8 +26,8 @@ namespace Ollama.Core
             sb.AppendLine("{\\fonttbl{\\f0\\fswiss\\fcharset0 Segoe UI;}{\\f1\\fmodern\\fcharset0 Consolas;}}");
             // Color indexes start at 1 because the leading empty entry is the auto color: cf1 is
             // black, cf2 is blue for headings, cf3 is red for inline code, cf4 is grey for code
-            // blocks.
-            sb.AppendLine("{\\colortbl;\\red0\\green0\\blue0;\\red0\\green100\\blue180;\\red180\\green0\\blue0;\\red80\\green80\\blue80;}");
+            // blocks and highlight5 is their light grey background.
+            sb.AppendLine("{\\colortbl;\\red0\\green0\\blue0;\\red0\\green100\\blue180;\\red180\\green0\\blue0;\\red80\\green80\\blue80;\\red240\\green240\\blue240;}");
             sb.AppendLine("\\f0\\fs20\\cf1");
 
             // Splitting on '\n' alone leaves a trailing '\r' on CRLF input. The TrimEnd below
@@ -45,9 +46,9 @@ namespace Ollama.Core
                     // rest of the reply renders as code.
                     inCodeBlock = !inCodeBlock;
                     if (inCodeBlock)
-                        sb.AppendLine("\\f1\\fs18\\cf4\\highlight4 ");
+                        sb.AppendLine("\\f1\\fs18\\cf4\\highlight5 ");
                     else
-                        sb.AppendLine("\\f0\\fs20\\cf1 \\par");
+                        sb.AppendLine("\\highlight0\\f0\\fs20\\cf1 \\par");
                     continue;
                 }
 
@@ -96,8 +97,9 @@ namespace Ollama.Core
                 {
                     string content = trimmed.Substring(2);
                     // Both "- " and "* " count as bullets. A line starting "* " is therefore never
-                    // read as italic.
-                    sb.AppendLine($"\\li200\\bullet\\tx200 {ProcessInline(content)}\\li0\\par");
+                    // read as italic. A paragraph takes the indent it has at its \par, so the indent
+                    // is reset after it.
+                    sb.AppendLine($"\\li200\\bullet\\tx200 {ProcessInline(content)}\\par\\li0");
                     continue;
                 }
 
@@ -182,9 +184,9 @@ namespace Ollama.Core
         private static string EscapeRtf(string text)
         {
             // The backslash must be escaped first. Otherwise the backslashes added for braces and
-            // accents would be doubled. Only the listed Latin-1 letters become \'hh escapes. Other
-            // non-ASCII characters pass through unchanged.
-            return text
+            // accents would be doubled. The listed Latin-1 letters become \'hh escapes, other
+            // non-ASCII characters \uN? escapes.
+            return string.Concat(text
                 .Replace("\\", "\\\\")
                 .Replace("{", "\\{")
                 .Replace("}", "\\}")
@@ -203,7 +205,8 @@ namespace Ollama.Core
                 .Replace("ü", "\\'fc")
                 .Replace("Ü", "\\'dc")
                 .Replace("¿", "\\'bf")
-                .Replace("¡", "\\'a1");
+                .Replace("¡", "\\'a1")
+                .Select(c => c > 127 ? $"\\u{(short)c}?" : c.ToString()));
         }
     }
 }

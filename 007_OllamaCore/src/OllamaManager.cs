@@ -329,7 +329,7 @@ namespace Ollama.Core
 
                 // The process handle is not kept. The server keeps running after this method
                 // returns, and success is judged only by polling.
-                Process.Start(psi);
+                Process.Start(psi)?.Dispose();
 
                 // 4. Wait up to 10 seconds for the process/API to respond
                 DateTime deadline = DateTime.UtcNow.AddSeconds(10);
@@ -714,12 +714,13 @@ namespace Ollama.Core
                     sbError.AppendLine(e.Data);
                     progress?.Report(e.Data);
 
-                    // Matching is a substring heuristic on pull output. Any line containing these
-                    // words, even a progress line, aborts the pull as an invalid name.
-                    if (e.Data.Contains("not found", StringComparison.OrdinalIgnoreCase) ||
+                    // Matching is a substring heuristic on the "Error: ..." lines of pull output;
+                    // progress lines (digests, sizes, the model name) are not looked at.
+                    if (e.Data.StartsWith("Error", StringComparison.OrdinalIgnoreCase) &&
+                        (e.Data.Contains("not found", StringComparison.OrdinalIgnoreCase) ||
                         e.Data.Contains("unknown model", StringComparison.OrdinalIgnoreCase) ||
                         e.Data.Contains("invalid", StringComparison.OrdinalIgnoreCase) ||
-                        e.Data.Contains("404", StringComparison.OrdinalIgnoreCase))
+                        e.Data.Contains("404", StringComparison.OrdinalIgnoreCase)))
                     {
                         // TrySetResult tolerates several matching lines. Only the first one
                         // completes the task.
@@ -838,9 +839,11 @@ namespace Ollama.Core
         /// </summary>
         public static async Task<string> AskAI(string prompt)
         {
-            // No Authorization header is added, so whether the service accepts the call depends on
-            // configuration outside this method.
+            // The online service takes its key as a Bearer token from OPENAI_API_KEY.
             using var client = new HttpClient();
+            string? apiKey = Environment.GetEnvironmentVariable("OPENAI_API_KEY");
+            if (!string.IsNullOrEmpty(apiKey))
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", apiKey);
 
             // Construye el JSON de petición
             var requestJson = JsonSerializer.Serialize(

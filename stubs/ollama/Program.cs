@@ -72,11 +72,12 @@ static class Program
             return 1;
         }
         string name = WithTag(arg);
-        Console.WriteLine("pulling manifest");
+        // Like Ollama, the progress goes to stderr.
+        Console.Error.WriteLine("pulling manifest");
         Directory.CreateDirectory(StoreDir());
         File.WriteAllText(ModelFile(name), name);
-        Console.WriteLine($"writing manifest for {name}");
-        Console.WriteLine("success");
+        Console.Error.WriteLine($"writing manifest for {name}");
+        Console.Error.WriteLine("success");
         return 0;
     }
 
