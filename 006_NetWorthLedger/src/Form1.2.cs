@@ -376,11 +376,11 @@ namespace NetWorthLedger
                     LedgerDto dto = LedgerFileLoader.LoadAndDecrypt(filepath, txtpw.Text);
                     fc = FCDeserializer.FromDto(dto);
 
-                    // As on the CSV path, _loading keeps the filling of the grid from counting as
-                    // user edits.
-                    _loading = true;
                     BuildGridFromFC(dgv1, fc);
                     FormatDgv1a();
+
+                    // The .nwl path never sets _loading to true before filling the grid. This line
+                    // only makes sure it is false afterwards.
                     _loading = false;
 
                     lastTable = pathActiveTable = filepath;
