@@ -50,7 +50,7 @@ namespace NetWorthLedger
                 yminr, 
                 ymaxr;
 
-            Pen
+            using Pen
                 penbla = new(Color.Black, 1),
                 penblasmall = new(Color.FromArgb(80, 80, 80), 1),
                 pengdrk = new(Color.Gray, 1),

@@ -48,7 +48,7 @@ namespace NetWorthLedger
                 yminr,
                 ymaxr;
 
-            Pen
+            using Pen
                 penbla = new(Color.Black, 1),
                 penblasmall = new(Color.FromArgb(80, 80, 80), 1),
                 pengdrk = new(Color.Gray, 1),
@@ -56,7 +56,7 @@ namespace NetWorthLedger
                 penblue = new(Color.Blue, 1.5f),
                 penred = new(Color.Red, 1),
                 pengreen = new(Color.Green, 1);
-                Brush
+                using Brush
                 brushbarneg = new SolidBrush(Color.FromArgb(125, 255, 0, 0)), // red with alpha
                 brushbarpos = new SolidBrush(Color.FromArgb(125, 0, 255, 0)); // green with alpha         
 
