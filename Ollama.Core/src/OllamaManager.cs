@@ -866,11 +866,9 @@ namespace Ollama.Core
                 content
             );
 
-            string responseBody = await response.Content.ReadAsStringAsync();
-
             // The raw body is returned for any status code. Error JSON comes back as if it were a
             // reply, and the caller must parse the choices or the error.
-            return responseBody;
+            return await response.Content.ReadAsStringAsync();
         }
     }
 }
