@@ -113,7 +113,7 @@ namespace HelpControl
             // to that parent; reparenting moves all four together.
             if (pu.Parent != ctrl.Parent)
             {
-                var target = pl.Parent =
+                pl.Parent =
                 pr.Parent =
                 pd.Parent =
                 pu.Parent = ctrl.Parent;
@@ -157,7 +157,7 @@ namespace HelpControl
 
             if (pu.Parent != target)
             {
-                var tar = pl.Parent =
+                pl.Parent =
                 pr.Parent =
                 pd.Parent =
                 pu.Parent = target;
