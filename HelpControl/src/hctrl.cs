@@ -372,8 +372,8 @@ namespace HelpControl
         {
             foreach (ToolStripItem menuitem in items)
             {
-                if (menuitem.Name == name && menuitem is ToolStripMenuItem Item)
-                    return Item;
+                if (menuitem.Name == name && menuitem is ToolStripMenuItem match)
+                    return match;
 
                 if (menuitem is ToolStripMenuItem item)
                 {
@@ -454,10 +454,10 @@ namespace HelpControl
         /// </summary>
         private void CloseAllParents(ToolStripMenuItem item)
         {
-            if (item.Owner is ToolStripDropDown dropDown1)
+            if (item.Owner is ToolStripDropDown dropDown)
             {
-                dropDown1.AutoClose = true;
-                dropDown1.Close();
+                dropDown.AutoClose = true;
+                dropDown.Close();
             }
 
             if (item.OwnerItem is ToolStripMenuItem parent)
@@ -620,9 +620,9 @@ namespace HelpControl
                 if (menuitem.Name == name)
                     return menuitem as ToolStripMenuItem;
 
-                if (menuitem is ToolStripMenuItem tmp && tmp.DropDownItems.Count > 0)
+                if (menuitem is ToolStripMenuItem sub && sub.DropDownItems.Count > 0)
                 {
-                    var found = FindItemInContextMenu(tmp.DropDownItems, name);
+                    var found = FindItemInContextMenu(sub.DropDownItems, name);
                     if (found != null)
                         return found;
                 }
