@@ -376,14 +376,14 @@ namespace Finance.Advisor
                         ""
                         + ((int)args[0] switch
                         {
-                            var d when ((string)args[1]) == "Under35" =>
-                                $"Con {d} años, suele rendir enfocarse en: fondo de emergencia + hábitos de ahorro + inversión con horizonte largo. " +
+                            var age when ((string)args[1]) == "Under35" =>
+                                $"Con {age} años, suele rendir enfocarse en: fondo de emergencia + hábitos de ahorro + inversión con horizonte largo. " +
                                 "Si tienes deuda cara, reducirla también puede dar un ‘retorno’ muy fuerte.",
-                            var d when ((string)args[1]) == "35to54" =>
-                                $"Con {d} años, suele funcionar bien: estabilizar gastos fijos, invertir de forma consistente y reducir deudas de mayor interés. " +
+                            var age when ((string)args[1]) == "35to54" =>
+                                $"Con {age} años, suele funcionar bien: estabilizar gastos fijos, invertir de forma consistente y reducir deudas de mayor interés. " +
                                 "La consistencia normalmente gana a intentar adivinar el mercado.",
-                            var d =>
-                                $"Con {d} años, muchas personas priorizan estabilidad: liquidez adecuada y un nivel de riesgo que te deje dormir tranquilo. " +
+                            var age =>
+                                $"Con {age} años, muchas personas priorizan estabilidad: liquidez adecuada y un nivel de riesgo que te deje dormir tranquilo. " +
                                 "No es dejar de invertir: es ajustar el riesgo a tu etapa y objetivos."
                         }),
 
@@ -536,14 +536,14 @@ namespace Finance.Advisor
                     ""
                     + ((int)args[0] switch
                     {
-                        var d when ((string)args[1]) == "Under35" =>
-                            $"At age {d}, strong priorities often are: emergency fund + saving habits + long-horizon investing. " +
+                        var age when ((string)args[1]) == "Under35" =>
+                            $"At age {age}, strong priorities often are: emergency fund + saving habits + long-horizon investing. " +
                             "If you have expensive debt, paying it down can be a powerful ‘return’.",
-                        var d when ((string)args[1]) == "35to54" =>
-                            $"At age {d}, a balanced approach often works well: stabilize fixed costs, invest consistently, and reduce high-interest debt. " +
+                        var age when ((string)args[1]) == "35to54" =>
+                            $"At age {age}, a balanced approach often works well: stabilize fixed costs, invest consistently, and reduce high-interest debt. " +
                             "Consistency usually beats timing markets.",
-                        var d =>
-                            $"At age {d}, many people prioritize stability: adequate liquidity and a risk level that supports peace of mind. " +
+                        var age =>
+                            $"At age {age}, many people prioritize stability: adequate liquidity and a risk level that supports peace of mind. " +
                             "That’s not ‘stop investing’—it’s adjusting risk to your stage and goals."
                     }),
 

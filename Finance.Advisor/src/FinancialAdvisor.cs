@@ -127,14 +127,14 @@ namespace Finance.Advisor
             // whatever order they are stored in.
             List<DateTime> allDates = fc.SnapshotDates.OrderBy(d => d).ToList();
 
-            int totalMonths = allDates.Count;
+            int snapshotCount = allDates.Count;
             DateTime startAll = allDates.First();
             DateTime endAll = allDates.Last();
 
             // The count is of snapshots, not calendar months. Six or fewer are used as they are.
-            if (totalMonths <= 6)
+            if (snapshotCount <= 6)
             {
-                periodDescription = Text.FormatPeriod(language, startAll, endAll, totalMonths, lastSixMonthsApplied: false);
+                periodDescription = Text.FormatPeriod(language, startAll, endAll, snapshotCount, lastSixMonthsApplied: false);
                 return allDates;
             }
 
@@ -328,10 +328,10 @@ namespace Finance.Advisor
                 return decimal.Zero;
             }
 
-            DateTime a = dates[startIndex];
-            DateTime b = dates[endIndex];
+            DateTime startDate = dates[startIndex];
+            DateTime endDate = dates[endIndex];
 
-            double days = (b - a).TotalDays;
+            double days = (endDate - startDate).TotalDays;
             if (days <= 0)
             {
                 return decimal.Zero;
@@ -345,8 +345,8 @@ namespace Finance.Advisor
                 return decimal.Zero;
             }
 
-            decimal netWorthStart = fc.GetTotal(a);
-            decimal netWorthEnd = fc.GetTotal(b);
+            decimal netWorthStart = fc.GetTotal(startDate);
+            decimal netWorthEnd = fc.GetTotal(endDate);
             return (netWorthEnd - netWorthStart) / (decimal)months;
         }
 
@@ -472,23 +472,23 @@ namespace Finance.Advisor
             // Concentration: one asset dominates the bucket.
             if (bucketBalance > 0)
             {
-                decimal top = decimal.Zero;
+                decimal topBalance = decimal.Zero;
                 string? topName = null;
                 foreach (string name in bucketAssetNames)
                 {
-                    decimal v = BalanceOrZero(fc, last, name);
+                    decimal balance = BalanceOrZero(fc, last, name);
                     // The running top starts at zero, so only positive balances can win. On ties,
                     // the first name in entity order is kept.
-                    if (v > top)
+                    if (balance > topBalance)
                     {
-                        top = v;
+                        topBalance = balance;
                         topName = name;
                     }
                 }
 
                 if (topName is not null)
                 {
-                    decimal topShare = top / bucketBalance;
+                    decimal topShare = topBalance / bucketBalance;
                     if (topShare >= concentrationThreshold)
                     {
                         report.Insights.Add(Text.MakeInsight(concCode, InsightSeverity.Warning, language, topName, topShare));
@@ -520,16 +520,16 @@ namespace Finance.Advisor
 
             // On equal rates, the first account in entity order wins for both best and worst,
             // because ordering is stable.
-            var bestRates = assets.OrderByDescending(x => x.InterestRate).First();
-            var worstRates = assets.OrderBy(x => x.InterestRate).First();
+            var bestAccount = assets.OrderByDescending(x => x.InterestRate).First();
+            var worstAccount = assets.OrderBy(x => x.InterestRate).First();
 
             // If there's essentially no spread, nothing to emphasize.
-            decimal spread = bestRates.InterestRate - worstRates.InterestRate;
+            decimal spread = bestAccount.InterestRate - worstAccount.InterestRate;
             // Rates are in percent, so the spread is in percentage points. A spread under half a
             // point, such as 4.0 vs 3.6, is reported as already good.
             if (spread < 0.50m)
             {
-                report.Insights.Add(Text.MakeInsight(InsightCode.InterestRateAlreadyGood, InsightSeverity.Info, language, bestRates.Name, bestRates.InterestRate));
+                report.Insights.Add(Text.MakeInsight(InsightCode.InterestRateAlreadyGood, InsightSeverity.Info, language, bestAccount.Name, bestAccount.InterestRate));
                 return;
             }
 
@@ -537,13 +537,13 @@ namespace Finance.Advisor
             decimal totalLiquidAssets = assets.Sum(x => x.Balance);
             decimal operatingBuffer = ComputeOperatingBuffer(profile, totalLiquidAssets);
 
-            decimal candidateAfterBuffer = worstRates.Balance;
-            if (worstRates.Category == AccountCategory.Checking)
+            decimal candidateAfterBuffer = worstAccount.Balance;
+            if (worstAccount.Category == AccountCategory.Checking)
             {
                 // Only checking keeps the operating buffer. For example, a balance of 3,000 with a
                 // buffer of 500 leaves 2,500, and 60% of that gives a move of 1,500. Savings and
                 // high-yield balances are not reduced.
-                candidateAfterBuffer = Math.Max(decimal.Zero, worstRates.Balance - operatingBuffer);
+                candidateAfterBuffer = Math.Max(decimal.Zero, worstAccount.Balance - operatingBuffer);
             }
 
             // Avoid suggesting a move that is too tiny to matter.
@@ -552,23 +552,23 @@ namespace Finance.Advisor
             // transfer.
             if (moveCandidateBy < 50m)
             {
-                report.Insights.Add(Text.MakeInsight(InsightCode.InterestRateAlreadyGood, InsightSeverity.Info, language, bestRates.Name, bestRates.InterestRate));
+                report.Insights.Add(Text.MakeInsight(InsightCode.InterestRateAlreadyGood, InsightSeverity.Info, language, bestAccount.Name, bestAccount.InterestRate));
                 return;
             }
 
             // Example: a move of 1,500 at a spread of 4.0 points gives 1,500 × 0.04 = 60.
-            decimal estimatedOneMonthInterest = moveCandidateBy * (spread / 100m);
+            decimal estimatedYearlyInterest = moveCandidateBy * (spread / 100m);
             report.Insights.Add(Text.MakeInsight(
                 InsightCode.InterestRateOptimization,
                 InsightSeverity.Info,
                 language,
-                worstRates.Name,
-                worstRates.InterestRate,
-                bestRates.Name,
-                bestRates.InterestRate,
+                worstAccount.Name,
+                worstAccount.InterestRate,
+                bestAccount.Name,
+                bestAccount.InterestRate,
                 spread,
                 moveCandidateBy,
-                estimatedOneMonthInterest,
+                estimatedYearlyInterest,
                 operatingBuffer));
         }
 
