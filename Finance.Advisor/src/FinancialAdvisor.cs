@@ -644,8 +644,7 @@ namespace Finance.Advisor
                 return;
             }
 
-            decimal fixedExpenses = profile.FixedExpenses;
-            decimal leftover = profile.MonthlyIncome - fixedExpenses;
+            decimal leftover = profile.MonthlyIncome - profile.FixedExpenses;
 
             // Fixed expenses above income produce a deficit alert, and the rate checks below are
             // skipped.
