@@ -22,7 +22,7 @@ namespace Advisor.WinForms
         string myAppPath;
         private Stopwatch? _stopwatch;
         int tick;
-        Form f1;
+        Form mainForm;
         [DllImport("user32.dll")]
         static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
         [DllImport("user32.dll")]
@@ -39,13 +39,13 @@ namespace Advisor.WinForms
             timer1.Start();
         }
 
-        public AdvisorForm(Form f1, string csFS)
+        public AdvisorForm(Form mainForm, string csFS)
         {
             InitializeComponent();
-            this.f1 = f1; 
+            this.mainForm = mainForm; 
             // Position over the main window
-            this.Location = f1.Location;
-            this.Size = f1.Size;
+            this.Location = mainForm.Location;
+            this.Size = mainForm.Size;
             txtQuestion.Text = csFS;
             myAppPath = ApplicationPaths.CAppPaths.GetAppDataFolder();
             string tempFolder = ApplicationPaths.CAppPaths.GetAppDataFolder();
