@@ -48,7 +48,6 @@ namespace Advisor.WinForms
             this.Size = mainForm.Size;
             txtQuestion.Text = csFS;
             myAppPath = ApplicationPaths.CAppPaths.GetAppDataFolder();
-            string tempFolder = ApplicationPaths.CAppPaths.GetAppDataFolder();
             tick = 0;
             timer1.Enabled = true;
             timer1.Start();
