@@ -468,10 +468,10 @@ namespace Advisor.WinForms
                         dwlForm.ShowDialog();
                         if (!dwlForm.bCompleted)
                         {
-                            MessageBox.Show($"Ollama installer couldn't be downloaded.");
+                            MessageBox.Show("Ollama installer couldn't be downloaded.");
                             return;
                         }
-                        csInstaller = @$"{Path.Combine(dwlForm.csDestDir, "OllamaSetup.exe")}";
+                        csInstaller = Path.Combine(dwlForm.csDestDir, "OllamaSetup.exe");
                         if (!File.Exists(csInstaller))
                         {
                             MessageBox.Show($"File\r\n{csInstaller}\r\nwas not found");
@@ -555,7 +555,7 @@ namespace Advisor.WinForms
             string csFolder = ApplicationPaths.CAppPaths.GetChatsFolder();
             DateTime dt = DateTime.Now;
             if (!Directory.Exists(csFolder)) Directory.CreateDirectory(csFolder);
-            string csFile = @$"{csFolder}\{$"Chat{dt.Year}{dt.Month:00}{dt.Day:00}_{dt.Hour:00}{dt.Minute:00}{dt.Second:00}_"}{get3rdLineExtract()}.rtf";
+            string csFile = @$"{csFolder}\Chat{dt.Year}{dt.Month:00}{dt.Day:00}_{dt.Hour:00}{dt.Minute:00}{dt.Second:00}_{get3rdLineExtract()}.rtf";
             try
             {
                 File.WriteAllText(csFile, rtxtAnswer.Rtf);
