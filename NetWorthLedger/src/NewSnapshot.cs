@@ -72,14 +72,14 @@ namespace NetWorthLedger
 
             try
             {
-                ((DataGridViewColumn)this.dgv1.Columns[1]).DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
-                ((DataGridViewColumn)this.dgv1.Columns[2]).DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
+                this.dgv1.Columns[1].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
+                this.dgv1.Columns[2].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
 
                 this.dgv1.EnableHeadersVisualStyles = false;
                 this.dgv1.ColumnHeadersDefaultCellStyle.BackColor = Color.FromArgb(170, 227, 178); // Verde claro que llama la atencion;
-                ((DataGridViewColumn)this.dgv1.Columns[3]).DefaultCellStyle.Format = "C2";
-                ((DataGridViewColumn)this.dgv1.Columns[3]).DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
-                ((DataGridViewColumn)this.dgv1.Columns[3]).DefaultCellStyle.Format = "$ #,##0.00";
+                this.dgv1.Columns[3].DefaultCellStyle.Format = "C2";
+                this.dgv1.Columns[3].DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
+                this.dgv1.Columns[3].DefaultCellStyle.Format = "$ #,##0.00";
 
                 this.dgv1.ColumnHeadersDefaultCellStyle.ForeColor = Color.Black;
                 this.dgv1.ColumnHeadersDefaultCellStyle.Font = new Font("Consolas", 9f, FontStyle.Regular);
@@ -139,14 +139,12 @@ namespace NetWorthLedger
                     return false;
                 }
 
-                string csMasMenos1 = csMasMenos;
-
                 string csinterestrate = dgv.Rows[i].Cells[2].Value?.ToString() ?? string.Empty;
 
                 this.dgv1.Rows.Add(new object[]
                 {
                     csname,
-                    csMasMenos1,
+                    csMasMenos,
                     csinterestrate
 
                 });
@@ -347,7 +345,7 @@ namespace NetWorthLedger
             // Ticks keep the column name unique across snapshots, even when two snapshots share
             // the same header text.
             newCol.Name = "col_" + DateTime.Now.Ticks.ToString();
-            newCol.HeaderText = ((DataGridViewColumn)template).HeaderText;
+            newCol.HeaderText = template.HeaderText;
             newCol.DefaultCellStyle.Format = "C2";
             newCol.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
 

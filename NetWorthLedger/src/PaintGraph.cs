@@ -117,7 +117,7 @@ namespace NetWorthLedger
                 g.DrawLine(pengr, mlef, ypix, wpic - mrig, ypix);
             }
 
-            for (float yy = ymin; yy <= ymax; yy += (float)ydelta)
+            for (float yy = ymin; yy <= ymax; yy += ydelta)
             {
                 int ypix = toypix(ymin, ymax, yy);
                 g.DrawLine(pengdrk, mlef, ypix, wpic - mrig, ypix);
@@ -342,16 +342,13 @@ namespace NetWorthLedger
         private string getDateTimeFromXpix(int xpx, float xmin, float xmax)
         {
             float xminutes = xmin + (xmax - xmin) * (xpx - mlef) / (wpic - mlef - mrig);
-            string ret2;
             DateTime dtr = GetDateTimeFromMinutesSince1900(xminutes);
-            ret2 = $"{dtr.ToLongDateString()} {dtr.ToShortTimeString()}";
-            return ret2;
+            return $"{dtr.ToLongDateString()} {dtr.ToShortTimeString()}";
         }
 
         string getBalanceFromXpix(int xpx, List<double> xx, List<double> yy)
         {
-            string ret = "";
-            return ret;
+            return "";
         }
 
         public DateTime GetDateTimeFromMinutesSince1900(double minutes)

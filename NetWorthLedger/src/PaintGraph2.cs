@@ -107,7 +107,7 @@ namespace NetWorthLedger
                 g.DrawLine(pengr, mlef, ypix, wpic - mrig, ypix);
             }
 
-            for (float yy = ymin; yy <= ymax; yy += (float)ydelta)
+            for (float yy = ymin; yy <= ymax; yy += ydelta)
             {
                 int ypix = toypix(ymin, ymax, yy);
                 g.DrawLine(pengdrk, mlef, ypix, wpic - mrig, ypix);
@@ -325,10 +325,8 @@ namespace NetWorthLedger
         private string getDateTimeFromXpix(int xpx, float xmin, float xmax)
         {
             float xminutes = xmin + (xmax - xmin) * (xpx - mlef) / (wpic- mlef - mrig);
-            string ret2;
             DateTime dtr = GetDateTimeFromMinutesSince1900(xminutes);
-            ret2 = $"{dtr.ToLongDateString()} {dtr.ToShortTimeString()}";
-            return ret2;
+            return $"{dtr.ToLongDateString()} {dtr.ToShortTimeString()}";
         }
 
         public DateTime GetDateTimeFromMinutesSince1900(double minutes)

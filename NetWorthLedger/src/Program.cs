@@ -75,8 +75,6 @@ namespace NetWorthLedger
                 location = new Point(defL, defT);
                 size = new Size(targetW, targetH);
 
-                int s, t, u, v; s = defL; t = defT; u = targetW; v = targetH;
-
                 if (!File.Exists(LosiPath)) return;
 
                 // Only lines with exactly one '=' are kept. A repeated key makes ToDictionary
@@ -95,7 +93,7 @@ namespace NetWorthLedger
                 bool fits = IsWindowFullyVisible(savedX, savedY, savedW, savedH);
 
                 // Falls back to the centred defaults computed above.
-                if (!fits) { location = new Point(s, t); size = new Size(u, v); return; }
+                if (!fits) { location = new Point(defL, defT); size = new Size(targetW, targetH); return; }
                     
                 location = new Point(savedX, savedY);
                 size = new Size(savedW, savedH);
