@@ -61,13 +61,13 @@ namespace NetWorthLedger
             static void ReadLosi(out Point location, out Size size)
             {
                 // Fallback defaults:
-                double m = 0.60, k = 0.70; // targets
-                m = Math.Max(0.1, Math.Min(1.0, m));
-                k = Math.Max(0.1, Math.Min(1.0, k));
+                double widthShare = 0.60, heightShare = 0.70; // targets
+                widthShare = Math.Max(0.1, Math.Min(1.0, widthShare));
+                heightShare = Math.Max(0.1, Math.Min(1.0, heightShare));
 
                 var wa = Screen.FromPoint(Cursor.Position).WorkingArea;   // work area! not full bounds
-                int targetW = (int)(wa.Width * m);
-                int targetH = (int)(wa.Height * k);
+                int targetW = (int)(wa.Width * widthShare);
+                int targetH = (int)(wa.Height * heightShare);
 
                 int defL = wa.Left + (wa.Width - targetW) / 2;
                 int defT = wa.Top + (wa.Height - targetH) / 2;
