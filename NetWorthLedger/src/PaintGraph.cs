@@ -145,7 +145,7 @@ namespace NetWorthLedger
             int count = x.Count;
             int delta = 3;
             int xmouse = dat.xDateTime;
-            double telanow = -1;
+            double valueAtMouse = -1;
 
             
             // Each segment also records the mouse value, interpolated linearly between its two
@@ -165,8 +165,8 @@ namespace NetWorthLedger
                 //Value at the mouse position, interpolated between the two points
                 if (xmouse >= xx1 && xmouse <= xx2)
                 {
-                    if (xx1 == xx2) telanow = -1;
-                    else telanow = y[i] + (xmouse - xx1) * (y[i + 1] - y[i]) / (xx2 - xx1);
+                    if (xx1 == xx2) valueAtMouse = -1;
+                    else valueAtMouse = y[i] + (xmouse - xx1) * (y[i + 1] - y[i]) / (xx2 - xx1);
                 }
             }
 
@@ -180,7 +180,7 @@ namespace NetWorthLedger
                 var hf1 = font7.GetHeight(g);
                 RectangleF r2 = new(x: mlef, y: mtop - hf1 - 2, width: wpic - mrig - mlef, height: hf1 + 2);
                 g.DrawString(gettime, font7, brushblack, r2, format);
-                g.DrawString($"${telanow:N2}", fontsbold7, brushblack, r2, formatleft);
+                g.DrawString($"${valueAtMouse:N2}", fontsbold7, brushblack, r2, formatleft);
             }
 
             rout = new Rectangle(mlef, mtop, wpic - mlef - mrig, hpic - mtop - mdow);
@@ -224,7 +224,7 @@ namespace NetWorthLedger
         private bool calculaEscalaInt(float xminr, float xmaxr,
             out float pmin, out float pmax, out float pdelta, out float pdeltamin)
         {
-            int es;
+            int trimmed;
 
             // A span under 10 gets a fixed pad of 2 and major steps of 2. Equal bounds also end
             // here, so the equal-value branch below is never reached.
@@ -250,33 +250,33 @@ namespace NetWorthLedger
                 xmaxr = t;
             }
             float
-                o2, ce, fl, deltamin;
-            float xx1;
+                step, ce, fl, deltamin;
+            float span;
 
-            xx1 = xmaxr - xminr;
+            span = xmaxr - xminr;
             // Power of ten below the span. A span of 4500 gives 1000.
-            o2 = (float)Math.Pow(10, (int)Math.Log10(xx1));
-            if (Math.Abs(xmaxr) / o2 > (1e6)) /* overflow */
+            step = (float)Math.Pow(10, (int)Math.Log10(span));
+            if (Math.Abs(xmaxr) / step > (1e6)) /* overflow */
             {
                 pmin = pmax = pdelta = pdeltamin = 0;
                 return false;
             }
             ce = 0;
-            // Walks the top bound up, or down, in whole steps until it passes xmaxr. The o2/20
+            // Walks the top bound up, or down, in whole steps until it passes xmaxr. The step/20
             // slack keeps float error from adding an extra step.
             if (xmaxr > 0)
-                for (; ce <= xmaxr + o2 / 20f; ce += o2) ;
+                for (; ce <= xmaxr + step / 20f; ce += step) ;
             else
-                for (; ce > xmaxr + o2 + o2 / 20f; ce -= o2) ;
-            for (fl = ce; fl >= xminr - o2 / 20f; fl -= o2) ;
-            float relhsd = xx1 / (ce - fl);
-            float nmax = (ce - fl) / o2;
+                for (; ce > xmaxr + step + step / 20f; ce -= step) ;
+            for (fl = ce; fl >= xminr - step / 20f; fl -= step) ;
+            float fillRatio = span / (ce - fl);
+            float nmax = (ce - fl) / step;
 
             // When the round range is too coarse, it tries tenth steps, and keeps them only when
             // that gives fewer than 14 intervals.
-            if (relhsd < 0.5 || nmax < 3)	/* not enough space */
+            if (fillRatio < 0.5 || nmax < 3)	/* not enough space */
             {
-                float delta = o2 / 10, ce2 = 0, fl2;
+                float delta = step / 10, ce2 = 0, fl2;
                 if (xmaxr > 0)
                     for (; ce2 <= xmaxr + delta / 20d; ce2 += delta) ;
                 else
@@ -286,37 +286,37 @@ namespace NetWorthLedger
                 {
                     ce = ce2;
                     fl = fl2;
-                    o2 = delta;
+                    step = delta;
                 }
             }
 
-            if (fl + o2 <= xminr) fl += o2;
+            if (fl + step <= xminr) fl += step;
 
-            float rh2 = xx1 / (ce - fl);
-            nmax = (ce - fl) / o2;
+            float fillRatio2 = span / (ce - fl);
+            nmax = (ce - fl) / step;
             // Halves the step when the data fills less than 80% of the range or there are fewer
             // than 4 intervals.
-            if (rh2 < 0.8 || nmax < 4)
+            if (fillRatio2 < 0.8 || nmax < 4)
             {
                 nmax *= 2;
-                o2 /= 2;
+                step /= 2;
             }
 
-            es = 0;
+            trimmed = 0;
             // Trims up to 4 empty steps at each end.
-            for (; ce - o2 >= xmaxr && es < 4; ce -= o2, es++) ;
-            es = 0;
-            for (; fl + o2 <= xminr && es < 4; fl += o2, es++) ;
+            for (; ce - step >= xmaxr && trimmed < 4; ce -= step, trimmed++) ;
+            trimmed = 0;
+            for (; fl + step <= xminr && trimmed < 4; fl += step, trimmed++) ;
 
             // More than 6 intervals get minor lines at half steps, otherwise at fifth steps.
             if (nmax > 6)
-                deltamin = o2 / 2;
+                deltamin = step / 2;
             else
-                deltamin = o2 / 5;
+                deltamin = step / 5;
 
             pmax = ce;
             pmin = fl;
-            pdelta = o2;
+            pdelta = step;
             pdeltamin = deltamin;
 
             return true;

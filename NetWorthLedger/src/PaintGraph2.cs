@@ -162,7 +162,7 @@ namespace NetWorthLedger
                 }
             }
 
-            List<int> _xpx = new();
+            List<int> xPixels = new();
                     
             int xmouse = dat.xDateTime;
             // Shows the date at the cursor, then the difference between the two points the cursor
@@ -175,11 +175,11 @@ namespace NetWorthLedger
                 g.DrawString(gettime, font9, brushblack, r2, format);
 
                 //Next, find index where vertical line passes through, print difference
-                _xpx = calcXpix(x, xminr, xmaxr);
-                int cxx = getIndex(_xpx, xmouse);
-                // getIndex returns at least 1, so cxx - 1 is never negative. It needs at least two
+                xPixels = calcXpix(x, xminr, xmaxr);
+                int index = getIndex(xPixels, xmouse);
+                // getIndex returns at least 1, so index - 1 is never negative. It needs at least two
                 // points, since y[1] is read.
-                double delta = y[cxx] - y[cxx - 1];
+                double delta = y[index] - y[index - 1];
                 g.DrawString($"${delta:N2}", fontsbold9, brushblack, r2, formatleft);
 
 
@@ -222,7 +222,7 @@ namespace NetWorthLedger
         private bool calculaEscalaInt(float xminr, float xmaxr,
             out float pmin, out float pmax, out float pdelta, out float pdeltamin)
         {
-            int es;
+            int trimmed;
 
             if (Math.Abs(xmaxr - xminr) < 10)
             {
@@ -248,28 +248,28 @@ namespace NetWorthLedger
                 xmaxr = t;
             }
 
-            float o2, ce, fl, deltamin;
-            float xx1;
+            float step, ce, fl, deltamin;
+            float span;
 
-            xx1 = xmaxr - xminr;
-            o2 = (float)Math.Pow(10, (int)Math.Log10(xx1));
-            if (Math.Abs(xmaxr) / o2 > (1e6)) /* overflow */
+            span = xmaxr - xminr;
+            step = (float)Math.Pow(10, (int)Math.Log10(span));
+            if (Math.Abs(xmaxr) / step > (1e6)) /* overflow */
             {
                 pmin = pmax = pdelta = pdeltamin = 0;
                 return false;
             }
             ce = 0;
             if (xmaxr > 0)
-                for (; ce <= xmaxr + o2 / 20f; ce += o2) ;
+                for (; ce <= xmaxr + step / 20f; ce += step) ;
             else
-                for (; ce > xmaxr + o2 + o2 / 20f; ce -= o2) ;
-            for (fl = ce; fl >= xminr - o2 / 20f; fl -= o2) ;
+                for (; ce > xmaxr + step + step / 20f; ce -= step) ;
+            for (fl = ce; fl >= xminr - step / 20f; fl -= step) ;
 
-            float relhsd = xx1 / (ce - fl);
-            float nmax = (ce - fl) / o2;
-            if (relhsd < 0.5 || nmax < 3)	/* not enough space */
+            float fillRatio = span / (ce - fl);
+            float nmax = (ce - fl) / step;
+            if (fillRatio < 0.5 || nmax < 3)	/* not enough space */
             {
-                float delta = o2 / 10, ce2 = 0, fl2;
+                float delta = step / 10, ce2 = 0, fl2;
                 if (xmaxr > 0)
                     for (; ce2 <= xmaxr + delta / 20d; ce2 += delta) ;
                 else
@@ -279,33 +279,33 @@ namespace NetWorthLedger
                 {
                     ce = ce2;
                     fl = fl2;
-                    o2 = delta;
+                    step = delta;
                 }
             }
 
-            if (fl + o2 <= xminr) fl += o2;
+            if (fl + step <= xminr) fl += step;
 
-            float rh2 = xx1 / (ce - fl);
-            nmax = (ce - fl) / o2;
-            if (rh2 < 0.8 || nmax < 4)
+            float fillRatio2 = span / (ce - fl);
+            nmax = (ce - fl) / step;
+            if (fillRatio2 < 0.8 || nmax < 4)
             {
                 nmax *= 2;
-                o2 /= 2;
+                step /= 2;
             }
 
-            es = 0;
-            for (; ce - o2 >= xmaxr && es < 4; ce -= o2, es++) ;
-            es = 0;
-            for (; fl + o2 <= xminr && es < 4; fl += o2, es++) ;
+            trimmed = 0;
+            for (; ce - step >= xmaxr && trimmed < 4; ce -= step, trimmed++) ;
+            trimmed = 0;
+            for (; fl + step <= xminr && trimmed < 4; fl += step, trimmed++) ;
 
             if (nmax > 6)
-                deltamin = o2 / 2;
+                deltamin = step / 2;
             else
-                deltamin = o2 / 5;
+                deltamin = step / 5;
 
             pmax = ce;
             pmin = fl;
-            pdelta = o2;
+            pdelta = step;
             pdeltamin = deltamin;
 
             return true;
@@ -340,28 +340,28 @@ namespace NetWorthLedger
         List<int>
         calcXpix(List<double> xin, double xmini, double xmaxi)
         {
-            List<int> _ret = [];
-            int cc = xin.Count;
-            if (cc < 1) return _ret;
-            for (int i = 0; i < cc; i++)
+            List<int> pixels = [];
+            int count = xin.Count;
+            if (count < 1) return pixels;
+            for (int i = 0; i < count; i++)
             {
-                _ret.Add(toxpix((float)xmini, (float)xmaxi, (float)xin[i]));
+                pixels.Add(toxpix((float)xmini, (float)xmaxi, (float)xin[i]));
             }
-            return _ret;
+            return pixels;
         }
 
         /// <summary>
-        /// Index i of the first pixel pair where lsti[i-1] &lt; ind &lt;= lsti[i]. Returns 1 when
+        /// Index i of the first pixel pair where pixels[i-1] &lt; xpx &lt;= pixels[i]. Returns 1 when
         /// none matches or the list is empty.
         /// </summary>
-        int getIndex(List<int> lsti, int ind)
+        int getIndex(List<int> pixels, int xpx)
         {
-            int c = lsti.Count;
+            int c = pixels.Count;
             if (c < 1) return 1;
 
             for (int i = 1; i < c; i++)
             {
-                if ((ind > lsti[i - 1]) && ind <= lsti[i]) return i;
+                if ((xpx > pixels[i - 1]) && xpx <= pixels[i]) return i;
             }
             return 1;
         }
