@@ -69,9 +69,9 @@ namespace NetWorthLedger
 
             g.TextRenderingHint = TextRenderingHint.AntiAlias;
 
-            using Font font7 = new("Segoe UI", 9);
+            using Font font9 = new("Segoe UI", 9);
             using Font?
-                fontsbold7 = new("Segoe UI", 9, FontStyle.Bold);
+                fontsbold9 = new("Segoe UI", 9, FontStyle.Bold);
             Brush brushblack = Brushes.Black;
 
             StringFormat format, formatleft;
@@ -122,25 +122,25 @@ namespace NetWorthLedger
                 int ypix = toypix(ymin, ymax, yy);
                 g.DrawLine(pengdrk, mlef, ypix, wpic - mrig, ypix);
                 s = FormatYAxisValue(yy);
-                var height = font7.GetHeight(g);
+                var height = font9.GetHeight(g);
                 RectangleF r = new(
                     
                     x: 3,
                     y: ypix - height / 2f,
                     width: mlef - 6,
                     height: height + 2);
-                g.DrawString(s, font7, brushblack, r, format);
+                g.DrawString(s, font9, brushblack, r, format);
             }
 
-            var hf7 = font7.GetHeight(g);
+            var hf9 = font9.GetHeight(g);
             RectangleF r1 = new(x: mlef, y: 
                 hpic - mdow + 2, width: wpic - mrig - mlef, height: 
-                    hf7 + 2);
+                    hf9 + 2);
 
 
-            g.DrawString(dat.datetimemin, font7, brushblack, r1, formatleft);
+            g.DrawString(dat.datetimemin, font9, brushblack, r1, formatleft);
             using StringFormat formatright = new() { Alignment = StringAlignment.Far };
-            g.DrawString(dat.datetimemax, font7, brushblack, r1, formatright);
+            g.DrawString(dat.datetimemax, font9, brushblack, r1, formatright);
 
             int count = x.Count;
             int delta = 3;
@@ -177,10 +177,10 @@ namespace NetWorthLedger
                 g.DrawLine(penred, xmouse, mtop, xmouse, hpic - mdow);
                 string gettime = getDateTimeFromXpix(xmouse, xmin, xmax);
                 string datas = getBalanceFromXpix(xmouse, x, y);
-                var hf1 = font7.GetHeight(g);
+                var hf1 = font9.GetHeight(g);
                 RectangleF r2 = new(x: mlef, y: mtop - hf1 - 2, width: wpic - mrig - mlef, height: hf1 + 2);
-                g.DrawString(gettime, font7, brushblack, r2, format);
-                g.DrawString($"${valueAtMouse:N2}", fontsbold7, brushblack, r2, formatleft);
+                g.DrawString(gettime, font9, brushblack, r2, format);
+                g.DrawString($"${valueAtMouse:N2}", fontsbold9, brushblack, r2, formatleft);
             }
 
             rout = new Rectangle(mlef, mtop, wpic - mlef - mrig, hpic - mtop - mdow);

@@ -68,8 +68,8 @@ namespace NetWorthLedger
             bm = new(wpic, hpic);
             g = Graphics.FromImage(bm);
 
-            using Font font9 = new("Calibri", 10);
-            using Font fontsbold9 = new Font("Calibri", 10, FontStyle.Bold);
+            using Font font10 = new("Calibri", 10);
+            using Font fontsbold10 = new Font("Calibri", 10, FontStyle.Bold);
             Brush brushblack = Brushes.Black;
             using StringFormat format = new();
             format.Alignment = StringAlignment.Center;
@@ -116,15 +116,15 @@ namespace NetWorthLedger
                     x: 3,
                     y: ypix - 9,          // center vertically around gridline
                     width: mlef - 6,      // up to mlef, minus padding
-                    height: 16);          // match font9 height
-                g.DrawString(s, font9, brushblack, r, format);
+                    height: 16);          // match font10 height
+                g.DrawString(s, font10, brushblack, r, format);
             }
 
             RectangleF r1 = new(x: mlef, y: hpic - mdow + 3, width: wpic - mrig - mlef, height: 16);
 
-            g.DrawString(dat.datetimemin, font9, brushblack, r1, formatleft);
+            g.DrawString(dat.datetimemin, font10, brushblack, r1, formatleft);
             using StringFormat formatright = new() { Alignment = StringAlignment.Far };
-            g.DrawString(dat.datetimemax, font9, brushblack, r1, formatright);
+            g.DrawString(dat.datetimemax, font10, brushblack, r1, formatright);
 
 
             int count = x.Count;
@@ -172,7 +172,7 @@ namespace NetWorthLedger
                 g.DrawLine(penred, xmouse, mtop, xmouse, hpic - mdow);
                 string gettime = getDateTimeFromXpix(xmouse, xmin, xmax);
                 RectangleF r2 = new(x: mlef, y: mtop - 18, width: wpic- mrig - mlef, height: 18);
-                g.DrawString(gettime, font9, brushblack, r2, format);
+                g.DrawString(gettime, font10, brushblack, r2, format);
 
                 //Next, find index where vertical line passes through, print difference
                 xPixels = calcXpix(x, xminr, xmaxr);
@@ -180,7 +180,7 @@ namespace NetWorthLedger
                 // getIndex returns at least 1, so index - 1 is never negative. It needs at least two
                 // points, since y[1] is read.
                 double delta = y[index] - y[index - 1];
-                g.DrawString($"${delta:N2}", fontsbold9, brushblack, r2, formatleft);
+                g.DrawString($"${delta:N2}", fontsbold10, brushblack, r2, formatleft);
 
 
             }
