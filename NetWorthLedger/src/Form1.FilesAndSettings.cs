@@ -684,35 +684,35 @@ namespace NetWorthLedger
         /// </summary>
         bool loadSett()
         {
-            double dl;
+            double fraction;
 
             string cs = "";
-            string csFile1 = csAppDataDir + "FT.sett";
+            string csFile = csAppDataDir + "FT.sett";
 
-            if (!File.Exists(csFile1))
+            if (!File.Exists(csFile))
             {
                 blaunchGuide = true;
                 return false;
             }
             try
             {
-                string[] ls = File.ReadAllLines(csFile1);
+                string[] ls = File.ReadAllLines(csFile);
                 int nl = ls.Length;
                 if (nl > 0)
                 {
                     cs = getLineVal(ls[0]);
-                    dl = Convert.ToDouble(cs);
+                    fraction = Convert.ToDouble(cs);
                     // The fraction is multiplied back by the current height. For example, 0.25 ×
                     // 600 gives a splitter distance of 150.
-                    splitContainer1.SplitterDistance = (int)(dl * splitContainer1.Height);
+                    splitContainer1.SplitterDistance = (int)(fraction * splitContainer1.Height);
                 }
                 else splitContainer1.SplitterDistance = (int)(0.5 * splitContainer1.Height);
 
                 if (nl > 1)
                 {
                     cs = getLineVal(ls[1]);
-                    dl = Convert.ToDouble(cs);
-                    splitContainer2.SplitterDistance = (int)(dl * splitContainer2.Width);
+                    fraction = Convert.ToDouble(cs);
+                    splitContainer2.SplitterDistance = (int)(fraction * splitContainer2.Width);
                 }
                 else splitContainer2.SplitterDistance = (int)(0.5 * splitContainer2.Width);
 
@@ -767,25 +767,25 @@ namespace NetWorthLedger
         /// </summary>
         bool loadUP()
         {
-            int ic, id;
-            decimal dinc, dfex;
-            bool useit, buseProtect;
-            if (!getUserProfile(out ic, out dinc, out dfex, out id, out useit, out buseProtect))
+            int age, dependents;
+            decimal income, fixedExpenses;
+            bool useForReport, protectedMode;
+            if (!getUserProfile(out age, out income, out fixedExpenses, out dependents, out useForReport, out protectedMode))
                 return false;
-            txt_age.Text = $"{ic}";
-            txt_mon_income.Text = $"${dinc:F2}";
-            txt_fix_expens.Text = $"${dfex:F2}";
-            txt_num_dependents.Text = $"{id}";
-            if (useit)
+            txt_age.Text = $"{age}";
+            txt_mon_income.Text = $"${income:F2}";
+            txt_fix_expens.Text = $"${fixedExpenses:F2}";
+            txt_num_dependents.Text = $"{dependents}";
+            if (useForReport)
                 chk_use_for_rep.Checked = true;
             else
                 chk_use_for_rep.Checked = false;
 
-            // buseProtect
-            bProtected = buseProtect;
+            // protectedMode
+            bProtected = protectedMode;
             // The saved protection flag decides the startup mode: it sets the password panel and
             // the menu check. Unprotected mode also clears the password box.
-            if (buseProtect == true)
+            if (protectedMode == true)
             {
                 panel7.Visible = true;
                 protectedToolStripMenuItem.Checked = true;
@@ -890,12 +890,12 @@ namespace NetWorthLedger
             string csFile = csAppDataDir + "userprofile.txt";
             try
             {
-                string s1 = checkAge(txt_age.Text.Trim('$'));
-                string s2 = checkIfDouble(txt_mon_income.Text.Trim('$'));
-                string s3 = checkIfDouble(txt_fix_expens.Text.Trim('$'));
-                string s4 = checkIfInt(txt_num_dependents.Text);
+                string age = checkAge(txt_age.Text.Trim('$'));
+                string income = checkIfDouble(txt_mon_income.Text.Trim('$'));
+                string fixedExpenses = checkIfDouble(txt_fix_expens.Text.Trim('$'));
+                string dependents = checkIfInt(txt_num_dependents.Text);
 
-                cs = $"{s1}\r\n{s2}\r\n{s3}\r\n{s4}";
+                cs = $"{age}\r\n{income}\r\n{fixedExpenses}\r\n{dependents}";
                 if (chk_use_for_rep.Checked)
                     cs += "\r\ntrue";
                 else
