@@ -139,7 +139,7 @@ namespace NetWorthLedger
                 return false;
             }
 
-            if (HasDuplicateHeadersFromColumn2())
+            if (HasDuplicateSnapshotHeaders())
             {
                 messerror("Columns with the same data and time are not allowed");
                 return false;
@@ -407,13 +407,13 @@ namespace NetWorthLedger
 
         private void closeToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            CloseTable0();
+            CloseTableAskingToSave();
         }
 
         /// <summary>
         /// Offers to save changes before closing. Cancelling the save prompt leaves the table open.
         /// </summary>
-        public void CloseTable0()
+        public void CloseTableAskingToSave()
         {
             if (dgv1.Rows.Count > 1)
             {
@@ -517,7 +517,7 @@ namespace NetWorthLedger
         /// Date columns start after the frozen columns. Headers are trimmed and compared ignoring
         /// case, so " 1/2 " and "1/2" count as duplicates, and so do two empty headers.
         /// </summary>
-        bool HasDuplicateHeadersFromColumn2()
+        bool HasDuplicateSnapshotHeaders()
         {
             if (dgv1 == null) throw new ArgumentNullException(nameof(dgv1));
 

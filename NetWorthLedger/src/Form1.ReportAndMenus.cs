@@ -321,7 +321,7 @@ namespace NetWorthLedger
 
         private void closeAllToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            CloseTable0();
+            CloseTableAskingToSave();
         }
 
         private void loadAnExampleToolStripMenuItem_Click(object sender, EventArgs e)
@@ -434,7 +434,7 @@ namespace NetWorthLedger
             if (header == null) return;
             string oldHeader = dgv1.Columns[c].HeaderText;
             dgv1.Columns[c].HeaderText = header;
-            if (HasDuplicateHeadersFromColumn2())
+            if (HasDuplicateSnapshotHeaders())
             {
                 dgv1.Columns[c].HeaderText = oldHeader;
                 messerror("Columns with the same data and time are not allowed");

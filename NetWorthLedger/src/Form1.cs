@@ -272,7 +272,7 @@ namespace NetWorthLedger
             panel10.Visible = false;
             panel10.Width = 0;
 
-            UpdateProtectedAccoExtension();
+            UpdateProtectedFromExtension();
 
             tick1 = 0;
             timer1.Enabled = true;
@@ -444,7 +444,7 @@ namespace NetWorthLedger
             }
         }
 
-        private void UpdateProtectedAccoExtension()
+        private void UpdateProtectedFromExtension()
         {
             // An empty or missing path leaves the protection state as loaded from settings.
             if (pathActiveTable == null) return;
