@@ -195,17 +195,17 @@ namespace NetWorthLedger
                 bool partial = selected.Count > 0 && selected.Count < dgv1.Rows.Count - 1;
                 fc = BuildFCFromGrid(dgv1, partial ? selected : null);
 
-                dati.Clear(); dat0.Clear(); damin.Clear(); balance.Clear(); incre.Clear();
+                dates.Clear(); dateTexts.Clear(); dateMinutes.Clear(); balance.Clear(); incre.Clear();
                 dgvr.Rows.Clear();
                 foreach (DateTime date in fc.SnapshotDates)
                 {
                     double total = (double)fc.GetTotal(date);
                     incre.Add(balance.Count == 0 ? 0 : total - balance[balance.Count - 1]);
-                    dati.Add(date);
-                    dat0.Add(date.ToString("g"));
-                    damin.Add((date - new DateTime(1900, 1, 1)).TotalMinutes);
+                    dates.Add(date);
+                    dateTexts.Add(date.ToString("g"));
+                    dateMinutes.Add((date - new DateTime(1900, 1, 1)).TotalMinutes);
                     balance.Add(total);
-                    dgvr.Rows.Add(dat0[dat0.Count - 1], total, incre[incre.Count - 1]);
+                    dgvr.Rows.Add(dateTexts[dateTexts.Count - 1], total, incre[incre.Count - 1]);
                 }
                 PaintCharts();
 
@@ -239,8 +239,8 @@ namespace NetWorthLedger
             }
             int h1 = h * 3 / 5;
 
-            pdatActive = new PaintData { picSize = new Size(w, h1), x = damin, y = balance, datetimemin = dat0.First(), datetimemax = dat0.Last(), xDateTime = xDateTime };
-            pdatActive2 = new PaintData { picSize = new Size(w, h - h1), x = damin, y = incre, datetimemin = dat0.First(), datetimemax = dat0.Last(), xDateTime = xDateTime2 };
+            pdatActive = new PaintData { picSize = new Size(w, h1), x = dateMinutes, y = balance, datetimemin = dateTexts.First(), datetimemax = dateTexts.Last(), xDateTime = xDateTime };
+            pdatActive2 = new PaintData { picSize = new Size(w, h - h1), x = dateMinutes, y = incre, datetimemin = dateTexts.First(), datetimemax = dateTexts.Last(), xDateTime = xDateTime2 };
 
             var bm = new Bitmap(w, h);
             using (Graphics g = Graphics.FromImage(bm))

@@ -42,9 +42,9 @@ namespace NetWorthLedger
         public int language;
         string cs = "";
 
-        public List<Double> damin = new List<Double>();     // SUST
-        public List<string> dat0 = new List<string>();
-        public List<DateTime> dati = new List<DateTime>();
+        public List<Double> dateMinutes = new List<Double>();     // SUST
+        public List<string> dateTexts = new List<string>();
+        public List<DateTime> dates = new List<DateTime>();
         public List<double> balance = new List<double>();
         private List<double> incre = new List<double>();
         private List<double> fourWeeklyIncre = new List<double>();
@@ -722,9 +722,9 @@ namespace NetWorthLedger
                             cell.Value = (double)dec;
                             continue;
                         }
-                        if (val is int i2)
+                        if (val is int n)
                         {
-                            cell.Value = (double)i2;
+                            cell.Value = (double)n;
                             continue;
                         }
                         var s = val.ToString().Trim();
@@ -944,10 +944,10 @@ namespace NetWorthLedger
                     var dto = FCSerializer.ToDto(fc);
 
                     // Serializar a JSON (bytes) de forma estable
-                    byte[] planBytes = FCSerializer.SerializeLedger(dto);
+                    byte[] ledgerBytes = FCSerializer.SerializeLedger(dto);
 
                     // Cifrar y guardar atómicamente
-                    LedgerFileSaver.Save(pathActiveTable, planBytes, txtpw.Text);
+                    LedgerFileSaver.Save(pathActiveTable, ledgerBytes, txtpw.Text);
 
                     // The window title is not updated on this branch, unlike the CSV branch.
                     bNeedToSave = false;
