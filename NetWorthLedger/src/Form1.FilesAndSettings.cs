@@ -34,7 +34,7 @@ namespace NetWorthLedger
                 if (!checkTable()) return;
 
                 // load the fc variable so to save the active table stored there!
-                if (dgv1.Columns.Count >= 3)
+                if (dgv1.Columns.Count >= nNumFreezeCols)
                     fc = BuildFCFromGrid(dgv1);
 
                

@@ -386,7 +386,7 @@ namespace NetWorthLedger
                         // Only columns from index 3 onward are balance snapshots with dated
                         // headers; the account, sign and rate columns (0, 1, 2) keep their text as
                         // is.
-                        string? header = index >= 3
+                        string? header = index >= nNumFreezeCols
                             ? FormatSnapshotHeader(col.HeaderText)
                             : col.HeaderText;
 
@@ -501,7 +501,7 @@ namespace NetWorthLedger
                 return true;
             else
             {
-                if (dgv1.Columns.Count > 3)
+                if (dgv1.Columns.Count > nNumFreezeCols)
                     return true;
                 else
                     return false;
@@ -697,7 +697,7 @@ namespace NetWorthLedger
                     col.DefaultCellStyle.Format = "C2";
                     col.DefaultCellStyle.FormatProvider = ci;
                     col.AutoSizeMode = DataGridViewAutoSizeColumnMode.None; // importante si fijás el ancho
-                    col.Width = 110;
+                    col.Width = nColumnWidth;
                     // Setting ValueType to double lets the grid sort and format numerically; cells
                     // loaded as text are converted below so they match this type.
                     col.ValueType = typeof(double);
@@ -749,7 +749,7 @@ namespace NetWorthLedger
 
                 // The first three columns (account, sign, rate) get a light green background to
                 // set them apart from the balance columns.
-                int nCols = Math.Min(3, dgv1.Columns.Count); // hasta 3 columnas “clave”
+                int nCols = Math.Min(nNumFreezeCols, dgv1.Columns.Count); // hasta 3 columnas “clave”
                 for (int c = 0; c < nCols; c++)
                 {
                     dgv1.Columns[c].DefaultCellStyle.BackColor = Color.FromArgb(230, 255, 230);
@@ -902,7 +902,7 @@ namespace NetWorthLedger
                 // --- Chequeo de formato / coherencia ---
                 if (!checkTable()) return;
                 // fc is rebuilt from the grid only when the account, sign and rate columns exist.
-                if (dgv1.Columns.Count >= 3) fc = BuildFCFromGrid(dgv1);
+                if (dgv1.Columns.Count >= nNumFreezeCols) fc = BuildFCFromGrid(dgv1);
 
                 // --- Guardar según password ---
                 if (txtpw.Text == "")
