@@ -923,7 +923,7 @@ namespace NetWorthLedger
         {
             try
             {
-                int n = Convert.ToInt32(csin);
+                Convert.ToInt32(csin);
                 return csin;
             }
             catch (Exception)
@@ -936,7 +936,7 @@ namespace NetWorthLedger
         {
             try
             {
-                double n = Convert.ToDouble(csin);
+                Convert.ToDouble(csin);
                 return csin;
             }
             catch (Exception)
