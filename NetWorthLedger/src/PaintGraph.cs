@@ -190,12 +190,6 @@ namespace NetWorthLedger
             rout = new Rectangle(mlef - 1, mtop - 1, 2 + wpic - mlef - mrig, 2 + hpic - mtop - mdow);
             g.DrawRectangle(Pens.White, rout);
 
-            penbla.Dispose();
-            penblasmall.Dispose();
-            pengdrk.Dispose();
-            pengr.Dispose();
-            penblue.Dispose();
-            penred.Dispose();
             g.Dispose();
 
             return bm;

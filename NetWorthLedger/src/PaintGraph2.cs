@@ -191,15 +191,6 @@ namespace NetWorthLedger
             rout = new Rectangle(mlef - 1, mtop - 1, 2 + wpic - mlef - mrig, 2 + hpic - mtop - mdow);
             g.DrawRectangle(Pens.White, rout);
 
-            penbla.Dispose();
-            penblasmall.Dispose();
-            pengdrk.Dispose();
-            pengr.Dispose();
-            penblue.Dispose();
-            penred.Dispose();
-            pengreen.Dispose();
-            brushbarneg.Dispose();
-            brushbarpos.Dispose();
             g.Dispose();
 
             return bm;
